@@ -41,7 +41,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 slTxtValue = "Creepstart";
             }
 
-            defaults.Add(new Setting("Creepstart", slTxtValue, true, SettingsKind.Boolean, true));        // From Digital input data
+            defaults.Add(new Setting("Creepstart", slTxtValue, true, SettingsKind.Info, true));        // From Digital input data
 
             // ResourceID Hotstart
             slTxtValue = string.Empty;
@@ -57,7 +57,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 slTxtValue = "Hotstart";
             }
 
-            defaults.Add(new Setting("Hotstart", slTxtValue, true, SettingsKind.Boolean, true)); // From Digital input data
+            defaults.Add(new Setting("Hotstart", slTxtValue, true, SettingsKind.Info, true)); // From Digital input data
 
             defaults.Add(new Setting("TuningInAutoEnabled", "TuningInAutoEnabled", false, SettingsKind.Boolean, false));   // RWDef process data
 

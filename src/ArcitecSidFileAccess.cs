@@ -40,7 +40,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
             using (Controller rc = new Controller())
             {
-                FileSystemDomain.FileSystem fileSystemd = rc.FileSystem;
+                FileSystem fileSystemd = rc.FileSystem;
 
                 // The local temp file is removed only after PutFile returns; if the upload throws,
                 // the temp file remains.
@@ -66,7 +66,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
             using (Controller rc = new Controller())
             {
-                FileSystemDomain.FileSystem fileSystemd = rc.FileSystem;
+                FileSystem fileSystemd = rc.FileSystem;
 
                 // A path that begins with /USB is read in place without copying. A fileName
                 // shorter than four characters makes Substring throw ArgumentOutOfRangeException.

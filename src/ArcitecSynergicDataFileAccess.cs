@@ -92,7 +92,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
                 using (Controller rc = new Controller())
                 {
-                    using (FileSystemDomain.FileSystem fileSystem = rc.FileSystem)
+                    using (FileSystem fileSystem = rc.FileSystem)
                     {
                         fileSystem.GetFile(fileName, rcFilePath);
                     }
@@ -177,7 +177,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
                 using (Controller rc = new Controller())
                 {
-                    using (FileSystemDomain.FileSystem fileSystem = rc.FileSystem)
+                    using (FileSystem fileSystem = rc.FileSystem)
                     {
                         // If the upload fails, the catch returns false before the local temp file
                         // is deleted.
@@ -316,10 +316,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         {
             try
             {
-                string content = reader.ReadString();
                 // At most 200 decoded bytes are taken from one element.
                 byte[] buffer = new byte[200];
-                int bytesWritten = reader.ReadContentAsBase64(buffer, 0, buffer.Length);
+                int bytesWritten = reader.ReadElementContentAsBase64(buffer, 0, buffer.Length);
 
                 // The result is trimmed to the number of bytes actually decoded, so a 106-byte
                 // schedule comes back as a 106-byte array.

@@ -9,9 +9,7 @@ using DRAVEVIO.Robotics.Controllers.MotionDomain;
 using DRAVEVIO.Robotics.AW.Diagnostics;
 using DRAVEVIO.Robotics.AW.PowerSources;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
-using DRAVEVIO.Robotics.GTPU.Base;
 using DRAVEVIO.Robotics.Processes.Arc;
-using DRAVEVIO.Robotics.Sensors; 
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Taf.Base;
 

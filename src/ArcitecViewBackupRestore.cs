@@ -6,7 +6,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
     using DRAVEVIO.Robotics.Controllers;
     using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
     using DRAVEVIO.Robotics.Diagnostics;
-    using DRAVEVIO.Robotics.GTPU.Windows.Forms;
     using System;
     using System.ComponentModel;
     using System.Drawing;

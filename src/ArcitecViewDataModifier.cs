@@ -1213,15 +1213,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             _allDataListItems.Clear();
             _listIndexHash.Clear();
 
-            _modeDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Mode);
-            _methodDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Method);
-            _materialDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Material);
-            _gasDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Gas);
-            _wireSizeDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.WireSpeed);
-            _creepstartDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Creepstart);
-            _hotstartDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Hotstart);
-            _craterFillDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Craterfill);
-            _synergicDataInfo = _arcitecManager.GetDataInfo(ArcitecManager.WeldDataType.Synergic);
+            _modeDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Mode);
+            _methodDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Method);
+            _materialDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Material);
+            _gasDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Gas);
+            _wireSizeDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.WireSize);
+            _creepstartDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.CreepStart);
+            _hotstartDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.HotStart);
+            _craterFillDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.CraterFilling);
+            _synergicDataInfo = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Synergy);
 
             string paramResourceId;
             string unitResourceId;

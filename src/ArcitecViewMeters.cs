@@ -13,7 +13,6 @@ using DRAVEVIO.Robotics.Taf.Base;
 
 using DRAVEVIO.Robotics.AW.Diagnostics;
 using DRAVEVIO.Robotics.AW.PowerSources;
-using DRAVEVIO.Robotics.AW.PowerSources.ArcitecResources;
 using DRAVEVIO.Robotics.AW.PowerSources.Controls;
 
 namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {

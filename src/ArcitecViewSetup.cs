@@ -212,8 +212,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             for (int i = 1; i <= maxMethods; i++)
             {
                 string facilitadorOpteratorValueName;
-                string prefix = arcitecManager.AllDataInfo.GetDataInfo((int)DataInfo.Index.SchemaMethod).ValueResourceIdPrefix;
-                arcitecResourceHelper.GetValueResourceId((int)DataInfo.Index.SchemaMethod, i, string.Empty, prefix, out facilitadorOpteratorValueName, out id);
+                string prefix = arcitecManager.AllDataInfo.GetDataInfo((int)ArcitecDataComponents.AttributeId.Method).ValueResourceIdPrefix;
+                arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Method, i, string.Empty, prefix, out facilitadorOpteratorValueName, out id);
                 string facilitadorOpteratorResourceId = ResourceManager.GetString(facilitadorOpteratorValueName);
                 _methodComboBox.Items.Add(facilitadorOpteratorResourceId);
             }
@@ -231,7 +231,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {
-                    arcitecResourceHelper.GetValueResourceId((int)DataInfo.Index.Material, i, culture, out abbreviation, out resourceId);
+                    arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Material, i, culture, out abbreviation, out resourceId);
                     material = ResourceManager.GetString(resourceId);
                     materialAbbreviation = ResourceManager.GetString(abbreviation);
                 }
@@ -250,7 +250,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {
-                    arcitecResourceHelper.GetValueResourceId((int)DataInfo.Index.Gas, i, out resourceId);
+                    arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Gas, i, out resourceId);
                     gas = ResourceManager.GetString(resourceId);
                 }
                 _gasTexts.Add(gas);
@@ -267,7 +267,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {
-                    arcitecResourceHelper.GetValueResourceId((int)DataInfo.Index.WireSize, i, culture, out resourceId, out id);
+                    arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.WireSize, i, culture, out resourceId, out id);
                     wireSize = ResourceManager.GetString(resourceId);
                 }
                 _wireSizeTexts.Add(wireSize);

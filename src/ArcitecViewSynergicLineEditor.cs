@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Controllers;
-using DRAVEVIO.Robotics.Controllers.DiscDomain;
 using DRAVEVIO.Robotics.Controllers.FileSystemDomain;
 using DRAVEVIO.Robotics.AW.Diagnostics;
 
@@ -790,7 +789,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 {   // User chooses to delete the line and create a new one.
                     Device.ArcitecManager.DeleteSynergicLineRetValue retValue 
                         = _arcitecManager.DeleteSynergicLine(method, material, gas, wireSize);
-                    if (retValue != Device.ArcitecManager.DeleteSynergicLineRetValue.OK)
+                    if (retValue != Device.ArcitecManager.DeleteSynergicLineRetValue.Ok)
                     {   // Failed .
                         GTPUMessageBox.Show(this, null, ResourceManager.GetString("ARCITEC_TXT_MSG_FAILED_TO_REPLACE_SYNERGIC_LINE"), 
                             this.Text, MessageBoxIcon.Error, MessageBoxButtons.OK);

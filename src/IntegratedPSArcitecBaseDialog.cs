@@ -9,8 +9,6 @@ using DRAVEVIO.Robotics.AW.PowerSources.Controls;
 using DRAVEVIO.Robotics.Taf.Base;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
-using DRAVEVIO.Robotics.Tps.Controls.PicButtonEx;
-using DRAVEVIO.Robotics.Tps.Controls.GTPUNumPadDialog;
 
 namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 {

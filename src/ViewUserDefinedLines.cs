@@ -303,7 +303,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 						System.Windows.Forms.MessageBoxIcon.Stop,
 						System.Windows.Forms.MessageBoxButtons.OK);
 				}
-				else if(retvalue == ArcitecManager.DeleteSynergicLineRetValue.OK)
+				else if(retvalue == ArcitecManager.DeleteSynergicLineRetValue.Ok)
 				{
 					_linesListView.Items.RemoveAt(_linesListView.SelectedIndex);
 					_deleteMenuItem.Enabled=false;
