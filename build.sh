@@ -20,8 +20,14 @@ case "$1" in
     dotnet build tests/Arcitec.Tests.csproj
     xvfb-run -a dotnet test tests/Arcitec.Tests.csproj --no-build
     ;;
+  start)
+    dotnet build example/ArcitecStart.csproj
+    shift
+    cd example/bin/Debug/net48
+    if [ -n "$DISPLAY" ]; then mono ArcitecStart.exe "$@"; else xvfb-run -a mono ArcitecStart.exe "$@"; fi
+    ;;
   *)
-    echo "usage: bash build.sh test" >&2
+    echo "usage: bash build.sh test | bash build.sh start" >&2
     exit 2
     ;;
 esac

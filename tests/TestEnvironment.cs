@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Windows.Forms;
 using DRAVEVIO.Robotics.Controllers;
 using Xunit;
 
@@ -34,6 +37,33 @@ namespace Arcitec.Tests
         public static string Disk(string controllerPath)
         {
             return VirtualController.Current.LocalPath(controllerPath);
+        }
+
+        /// <summary>Shows the view in a 640x390 window, as the host does.</summary>
+        public static Form Show(Control view)
+        {
+            Form window = new Form();
+            window.ClientSize = new Size(640, 390);
+            view.Dock = DockStyle.Fill;
+            view.Parent = window;
+            window.Show();
+            Application.DoEvents();
+            return window;
+        }
+
+        /// <summary>Every control of type T under the root, in the order they were added.</summary>
+        public static List<T> Find<T>(Control root) where T : Control
+        {
+            List<T> found = new List<T>();
+            foreach (Control child in root.Controls)
+            {
+                if (child is T)
+                {
+                    found.Add((T)child);
+                }
+                found.AddRange(Find<T>(child));
+            }
+            return found;
         }
 
         private static void Copy(string from, string to, Func<string, string> edit)

@@ -87,6 +87,17 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
     public class TabControl : System.Windows.Forms.TabControl
     {
+        /// <summary>A page takes the size of the tab area when it is added (callers lay out its content
+        /// from that size), also before the control is shown.</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            if (!IsHandleCreated)
+            {
+                CreateHandle();
+            }
+            base.OnControlAdded(e);
+            e.Control.Bounds = DisplayRectangle;
+        }
     }
 
     public class TabPage : System.Windows.Forms.TabPage

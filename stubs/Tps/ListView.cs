@@ -25,20 +25,33 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         /// <summary>The selected item, or null.</summary>
         public ListViewItem SelectedItem
         {
-            get { return SelectedItems.Count > 0 ? SelectedItems[0] as ListViewItem : null; }
+            get
+            {
+                int index = SelectedIndex;
+                return index >= 0 ? Items[index] as ListViewItem : null;
+            }
         }
 
-        /// <summary>Index of the selected item; -1 = none.</summary>
+        /// <summary>Index of the selected item; -1 = none. (Read from the items, which also works before
+        /// the list has a window handle.)</summary>
         public int SelectedIndex
         {
-            get { return SelectedIndices.Count > 0 ? SelectedIndices[0] : -1; }
+            get
+            {
+                for (int i = 0; i < Items.Count; i++)
+                {
+                    if (Items[i].Selected)
+                    {
+                        return i;
+                    }
+                }
+                return -1;
+            }
             set
             {
-                int[] selected = new int[SelectedIndices.Count];
-                SelectedIndices.CopyTo(selected, 0);
-                foreach (int i in selected)
+                for (int i = 0; i < Items.Count; i++)
                 {
-                    if (i != value)
+                    if (i != value && Items[i].Selected)
                     {
                         Items[i].Selected = false;
                     }
