@@ -17,6 +17,7 @@ export MONO_IOMAP=all
 mkdir -p /temp
 case "$1" in
   test)
+    dotnet build example/ArcitecStart.csproj
     dotnet build tests/Arcitec.Tests.csproj
     xvfb-run -a dotnet test tests/Arcitec.Tests.csproj --no-build
     ;;

@@ -1,4 +1,3 @@
-using DRAVEVIO.Robotics.AW.Tps;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using System.Collections.Generic;
 using System.Text;

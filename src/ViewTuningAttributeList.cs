@@ -1,5 +1,4 @@
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
-using DRAVEVIO.Robotics.AW.Tps;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using System;

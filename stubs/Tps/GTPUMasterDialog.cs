@@ -245,7 +245,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                 {
                     System.Windows.Forms.Button b = new System.Windows.Forms.Button();
                     b.Tag = item;
-                    b.Font = TpsFont.Font10b;
+                    b.Font = TpsFont.Font10;
                     b.TextImageRelation = TextImageRelation.ImageBeforeText;
                     b.Click += BarButton_Click;
                     _bar.Controls.Add(b);
