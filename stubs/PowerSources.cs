@@ -795,19 +795,17 @@ namespace DRAVEVIO.Robotics.Processes.Arc
         public abstract void WriteVariable(TuningVariable variable);
     }
 
-    public class ArcData
+    public struct ArcData
     {
         public int Schedule { get; set; }
     }
 
-    /// <summary>The RAPID weld data record: [weld_speed, org_weld_speed, [main arc: schedule, ...], [...]].</summary>
-    public class WeldData
+    /// <summary>
+    /// The RAPID weld data record: [weld_speed, org_weld_speed, [main arc: schedule, ...], [...]].
+    /// A value type: the weld monitor fills a field of it that it never creates.
+    /// </summary>
+    public struct WeldData
     {
-        public WeldData()
-        {
-            MainArc = new ArcData();
-        }
-
         public float WeldSpeed { get; private set; }
         public ArcData MainArc { get; private set; }
 
@@ -815,7 +813,9 @@ namespace DRAVEVIO.Robotics.Processes.Arc
         {
             string[] parts = rapidValue.Replace("[", "").Replace("]", "").Split(',');
             WeldSpeed = float.Parse(parts[0], CultureInfo.InvariantCulture);
-            MainArc.Schedule = (int)float.Parse(parts[2], CultureInfo.InvariantCulture);
+            ArcData mainArc = new ArcData();
+            mainArc.Schedule = (int)float.Parse(parts[2], CultureInfo.InvariantCulture);
+            MainArc = mainArc;
         }
     }
 }
