@@ -362,6 +362,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 								item2.Value = item2.Value == item2.NativeValue ? item2.Value : ResourceManager.GetString(item2.Value);
 								item2.Unit = item2.Unit.Trim(new char[] { '-' }) == "" ? item2.Unit : ResourceManager.GetString(item2.Unit);
 								item2.Information = item2.Information == "" ? "" : ResourceManager.GetString(item2.Information);
+
+								// A continuous value in the weld system's units, as its unit.
+								string convertedUnit = ch.GetConvertedUnit(item2.NativeUnitSymbol, locTranslation);
+								if (item2.Value == item2.NativeValue && convertedUnit != item2.NativeUnitSymbol)
+								{
+									item2.Value = ch.Convert(float.Parse(item2.NativeValue, System.Globalization.CultureInfo.InvariantCulture), item2.NativeUnitSymbol, locTranslation, out convertedUnit).ToString(System.Globalization.CultureInfo.InvariantCulture);
+								}
 								parameterItems.Items[i] = item2;
 							}
 
