@@ -122,6 +122,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				ArcitecDataInfo materialDataInfo = arcitecManager.GetDataInfo(2);
 				ArcitecDataInfo wireSizeDataInfo = arcitecManager.GetDataInfo(3);
 				ArcitecDataInfo gasTypDataInfo = arcitecManager.GetDataInfo(4);
+				string[] original = { arcitecManager.ReadAbsolute(weldMethodDataInfo), arcitecManager.ReadAbsolute(materialDataInfo), arcitecManager.ReadAbsolute(wireSizeDataInfo), arcitecManager.ReadAbsolute(gasTypDataInfo) };
 				for (int weldMethod=1; weldMethod <= maxMethods; weldMethod++)
 				{
 					arcitecManager.Write(weldMethodDataInfo, weldMethod.ToString());
@@ -232,6 +233,11 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					arcitecManager.Write(wireSizeDataInfo,saveMaterial[weldMethod-1]);      
 					arcitecManager.Write(gasTypDataInfo,saveWireSize[weldMethod-1]);      
 				}
+				// and the method, material, gas and wire size that were set before the listing
+				arcitecManager.Write(weldMethodDataInfo, original[0]);
+				arcitecManager.Write(materialDataInfo, original[1]);
+				arcitecManager.Write(wireSizeDataInfo, original[2]);
+				arcitecManager.Write(gasTypDataInfo, original[3]);
 			}
 			catch (Exception ex)
 			{
