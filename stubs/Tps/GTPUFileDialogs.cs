@@ -379,8 +379,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             Text = "Save As";
         }
 
-        /// <summary>Ask before OK replaces an existing file.</summary>
-        public bool OverwritePrompt { get; set; }
+        /// <summary>Ask before OK replaces an existing file; on unless the caller turns it off.</summary>
+        public bool OverwritePrompt { get; set; } = true;
 
         protected override void ActionItem_Click(object sender, EventArgs e)
         {
