@@ -682,6 +682,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 synergicLineData.MaterialIndex = material;
                 synergicLineData.GasIndex = gas;
                 synergicLineData.WireSizeIndex = wireSize;
+                synergicLineData.Comment = synergicWorkCellHeaderString.ToString();
                 // Read schedules.
                 _arcitecManager.GetScheduleData(96, out synergicLineData.ScheduleData96);
                 _arcitecManager.GetScheduleData(97, out synergicLineData.ScheduleData97);

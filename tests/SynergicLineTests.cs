@@ -293,6 +293,7 @@ namespace Arcitec.Tests
                 XmlDocument file = new XmlDocument();
                 file.Load(TestEnvironment.Disk(name));
                 XmlNode line = file.SelectSingleNode("/SynergicLines/SynergicLineData");
+                Assert.Contains("Method:    (01)", line.PreviousSibling.Value);
                 Assert.Equal(new[] { "1", "6", "4", "5" }, new[] { "MethodIndex", "MaterialIndex", "GasIndex", "WireSizeIndex" }.Select(n => line[n].InnerText));
                 Assert.Equal(points, points.ToDictionary(p => p.Key, p => Convert.FromBase64String(line["Data" + p.Key].InnerText)));
 
