@@ -180,9 +180,22 @@ namespace DRAVEVIO.Robotics.Controllers
         public void SetExecutionStatus(ExecutionStatus status)
         {
             ExecutionStatus = status;
-            if (ExecutionStatusChanged != null)
+            if (ExecutionStatusChanged == null)
             {
-                ExecutionStatusChanged(this, new ExecutionStatusChangedEventArgs(status));
+                return;
+            }
+            // The controller tells each subscriber on its own: one that fails (a view not on screen has
+            // no window to Invoke on) neither stops the others nor reaches the one that changed the state.
+            foreach (ExecutionStatusChangedEventHandler handler in ExecutionStatusChanged.GetInvocationList())
+            {
+                try
+                {
+                    handler(this, new ExecutionStatusChangedEventArgs(status));
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.WriteLine("ExecutionStatusChanged subscriber failed: " + ex.Message);
+                }
             }
         }
 

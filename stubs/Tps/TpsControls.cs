@@ -9,12 +9,15 @@ using DRAVEVIO.Robotics.Tps.Windows.Forms;
 
 namespace DRAVEVIO.Robotics.Tps.Controls
 {
-    /// <summary>A button drawn as an image: UpImage, or DownImage while pressed.</summary>
+    /// <summary>A button drawn as an image: UpImage, or DownImage while pressed. Until it is given a size
+    /// it takes the size of its UpImage.</summary>
     public class TpsCtrlPicButtonEx : Control
     {
         private Image _upImage;
         private Image _downImage;
         private bool _pressed;
+        private bool _sized;
+        private bool _fitting;
 
         public TpsCtrlPicButtonEx()
         {
@@ -25,7 +28,23 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         public Image UpImage
         {
             get { return _upImage; }
-            set { _upImage = value; Invalidate(); }
+            set
+            {
+                _upImage = value;
+                if (!_sized && value != null)
+                {
+                    _fitting = true;
+                    Size = value.Size;
+                    _fitting = false;
+                }
+                Invalidate();
+            }
+        }
+
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            _sized |= !_fitting && (specified & BoundsSpecified.Size) != 0;
+            base.SetBoundsCore(x, y, width, height, specified);
         }
 
         public Image DownImage
@@ -326,9 +345,19 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             set { _max = value; ShowLimits(); }
         }
 
-        /// <summary>Does what the OK key does.</summary>
+        /// <summary>Does what the OK key does. With the limits displayed, a value that is no number or lies
+        /// outside Min..Max is refused with a message and the numpad stays open.</summary>
         public void Ok()
         {
+            float value;
+            if (_displayLimits && Target != null && (!float.TryParse(Target.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                || value < _min || value > _max))
+            {
+                GTPUMessageBox.Show(this, null, "The value must be a number from " + Limit(_min) + " to " + Limit(_max) + ".",
+                    _limitTitle.Text, MessageBoxIcon.Error, MessageBoxButtons.OK);
+                Target.SelectAll();
+                return;
+            }
             Close(DialogResult.OK);
         }
 
@@ -350,8 +379,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         private void ShowLimits()
         {
-            _limits.Text = "Min: " + _min.ToString("0.###", CultureInfo.InvariantCulture) +
-                "\nMax: " + _max.ToString("0.###", CultureInfo.InvariantCulture);
+            _limits.Text = "Min: " + Limit(_min) + "\nMax: " + Limit(_max);
+        }
+
+        private static string Limit(float value)
+        {
+            return value.ToString("0.###", CultureInfo.InvariantCulture);
         }
     }
 
