@@ -73,7 +73,6 @@ namespace Arcitec.Tests
             Assert.Equal("Arcitec 17", m.ProductName);
             Assert.Equal("Arcitec 17", m.DeviceNetProductName);
             Assert.Equal(4711u, m.SerialNumber);
-            Assert.Equal(ArcitecManager.PowerSourceType.MigRobOrAristoMig500, m.IdentifiedPowerSource);
             Assert.Equal(17, m.PowerSourceIdentifier);
             Assert.Equal(4, m.ProductCode);
             ArcitecManager.PowerSourceSetup setup = m.GetSetup();
@@ -338,7 +337,7 @@ namespace Arcitec.Tests
         {
             Assert.Equal(IOState.ApparentlyWrongUnitName, Open(c => c.Replace("VendorId=\"4699\"", "VendorId=\"4700\"")));
             Assert.Equal(IOState.ApparentlyWrongUnitName, Open(null, p => p.Replace("identifier=\"17\"", "identifier=\"11\"")));
-            Assert.Equal(ArcitecManager.PowerSourceType.AristoMig400, _manager.IdentifiedPowerSource);
+            Assert.Equal(11, _manager.PowerSourceIdentifier);
             Assert.Equal(IOState.NotConfigured, Open(c => c.Replace("running=\"true\"", "running=\"false\"")));
         }
     }
