@@ -39,14 +39,7 @@ namespace Arcitec.Tests
         private ArcitecViewBackupRestore Open()
         {
             Close();
-            WeldSystem weldSystem = new Process().ActiveWeldSystem;
-            IntegratedPSViewArcitec desktop = new IntegratedPSViewArcitec();
-            weldSystem.IoState = desktop.IsCompatible(weldSystem.Definition);
-            _window = TestEnvironment.Show(desktop);
-            desktop.Activate();
-            TestEnvironment.Find<TpsCtrlPicButtonEx>(desktop)[3].PerformClick();
-            Application.DoEvents();
-            return (ArcitecViewBackupRestore)desktop.Controls[0];
+            return (ArcitecViewBackupRestore)TestEnvironment.OpenFromDesktop(TestEnvironment.ShowDesktop(out _window), 3);
         }
 
         /// <summary>The view of type T now shown directly over the owner.</summary>

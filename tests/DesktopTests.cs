@@ -33,12 +33,10 @@ namespace Arcitec.Tests
         public void DesktopButtonsOpenTheirViewsAndCloseBackToTheDesktop()
         {
             TestEnvironment.Load();
-            WeldSystem weldSystem = new Process().ActiveWeldSystem;
-            IntegratedPSViewArcitec view = new IntegratedPSViewArcitec();
-            weldSystem.IoState = view.IsCompatible(weldSystem.Definition);
-            using (Form window = TestEnvironment.Show(view))
+            Form window;
+            IntegratedPSViewArcitec view = TestEnvironment.ShowDesktop(out window);
+            using (window)
             {
-                view.Activate();
                 Assert.Equal("Arcitec", view.Text);
                 List<TpsCtrlPicButtonEx> buttons = TestEnvironment.Find<TpsCtrlPicButtonEx>(view);
                 Assert.Equal(4, buttons.Count);
@@ -49,9 +47,7 @@ namespace Arcitec.Tests
                 for (int i = 0; i < 4; i++)
                 {
                     Assert.True(buttons[i].Enabled);
-                    buttons[i].PerformClick();
-                    Application.DoEvents();
-                    GTPUMasterDialog shown = (GTPUMasterDialog)view.Controls[0];
+                    GTPUMasterDialog shown = TestEnvironment.OpenFromDesktop(view, i);
                     Assert.IsType(views[i], shown);
                     shown.ActionItem.PerformClick();
                     Application.DoEvents();

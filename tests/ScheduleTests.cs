@@ -31,14 +31,8 @@ namespace Arcitec.Tests
 
             public Desk()
             {
-                WeldSystem weldSystem = new Process().ActiveWeldSystem;
-                IntegratedPSViewArcitec view = new IntegratedPSViewArcitec();
-                weldSystem.IoState = view.IsCompatible(weldSystem.Definition);
-                Window = TestEnvironment.Show(view);
-                view.Activate();
-                TestEnvironment.Find<TpsCtrlPicButtonEx>(view)[0].PerformClick();
-                Application.DoEvents();
-                Schedules = (ArcitecViewSchedMan)view.Controls[0];
+                IntegratedPSViewArcitec view = TestEnvironment.ShowDesktop(out Window);
+                Schedules = (ArcitecViewSchedMan)TestEnvironment.OpenFromDesktop(view, 0);
                 List = TestEnvironment.Find<ListView>(Schedules)[0];
             }
 

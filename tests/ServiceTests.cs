@@ -22,23 +22,10 @@ namespace Arcitec.Tests
 {
     public class ServiceTests
     {
-        /// <summary>The desktop in a window, as the host shows it.</summary>
-        private static IntegratedPSViewArcitec ShowDesktop(out Form window)
-        {
-            WeldSystem weldSystem = new Process().ActiveWeldSystem;
-            IntegratedPSViewArcitec desktop = new IntegratedPSViewArcitec();
-            weldSystem.IoState = desktop.IsCompatible(weldSystem.Definition);
-            window = TestEnvironment.Show(desktop);
-            desktop.Activate();
-            return desktop;
-        }
-
         /// <summary>The service functions view from the desktop's button, on its tab.</summary>
         private static ArcitecViewServiceFunctions OpenService(IntegratedPSViewArcitec desktop, int tab)
         {
-            TestEnvironment.Find<TpsCtrlPicButtonEx>(desktop)[2].PerformClick();
-            Application.DoEvents();
-            ArcitecViewServiceFunctions view = (ArcitecViewServiceFunctions)desktop.Controls[0];
+            ArcitecViewServiceFunctions view = (ArcitecViewServiceFunctions)TestEnvironment.OpenFromDesktop(desktop, 2);
             TestEnvironment.Find<TabControl>(view)[0].SelectedIndex = tab;
             Application.DoEvents();
             return view;
@@ -47,9 +34,7 @@ namespace Arcitec.Tests
         /// <summary>The schedule editor on an entry of the list, from the desktop's schedules view.</summary>
         private static ArcitecViewDataModifier OpenEditor(IntegratedPSViewArcitec desktop, int entry = 0)
         {
-            TestEnvironment.Find<TpsCtrlPicButtonEx>(desktop)[0].PerformClick();
-            Application.DoEvents();
-            ArcitecViewSchedMan schedules = (ArcitecViewSchedMan)desktop.Controls[0];
+            ArcitecViewSchedMan schedules = (ArcitecViewSchedMan)TestEnvironment.OpenFromDesktop(desktop, 0);
             TestEnvironment.Find<TpsListView>(schedules)[0].Tap(entry);
             schedules.Menu.MenuItems[3].PerformClick();
             Application.DoEvents();
@@ -68,7 +53,7 @@ namespace Arcitec.Tests
         {
             TestEnvironment.Load();
             Form window;
-            IntegratedPSViewArcitec desktop = ShowDesktop(out window);
+            IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
                 // J15: a unit that does not answer gives no device info and no service tab.
@@ -140,7 +125,7 @@ namespace Arcitec.Tests
         {
             TestEnvironment.Load();
             Form window;
-            IntegratedPSViewArcitec desktop = ShowDesktop(out window);
+            IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
                 ArcitecViewServiceFunctions view = OpenService(desktop, 2);
@@ -206,7 +191,7 @@ namespace Arcitec.Tests
 
             // After a restart the next handler loads the file: the schedule editor's View menu is the group.
             Controller.Load(Path.Combine(TestEnvironment.Folder, "controller.xml"));
-            desktop = ShowDesktop(out window);
+            desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
                 ArcitecViewDataModifier editor = OpenEditor(desktop);
@@ -223,7 +208,7 @@ namespace Arcitec.Tests
         {
             TestEnvironment.Load();
             Form window;
-            IntegratedPSViewArcitec desktop = ShowDesktop(out window);
+            IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
                 ArcitecViewServiceFunctions view = OpenService(desktop, 2);
@@ -254,7 +239,7 @@ namespace Arcitec.Tests
         {
             TestEnvironment.Load();
             Form window;
-            IntegratedPSViewArcitec desktop = ShowDesktop(out window);
+            IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
                 ArcitecViewServiceFunctions view = OpenService(desktop, 2);

@@ -28,14 +28,7 @@ namespace Arcitec.Tests
         /// <summary>The desktop in a window, its Synergic lines button clicked; returns the editor.</summary>
         private static GTPUMasterDialog OpenEditor(out Form window)
         {
-            WeldSystem weldSystem = new Process().ActiveWeldSystem;
-            IntegratedPSViewArcitec desktop = new IntegratedPSViewArcitec();
-            weldSystem.IoState = desktop.IsCompatible(weldSystem.Definition);
-            window = TestEnvironment.Show(desktop);
-            desktop.Activate();
-            TestEnvironment.Find<TpsCtrlPicButtonEx>(desktop)[1].PerformClick();
-            Application.DoEvents();
-            GTPUMasterDialog editor = (GTPUMasterDialog)desktop.Controls[0];
+            GTPUMasterDialog editor = TestEnvironment.OpenFromDesktop(TestEnvironment.ShowDesktop(out window), 1);
             Assert.IsType<ArcitecViewSynergicLineEditor>(editor);
             return editor;
         }

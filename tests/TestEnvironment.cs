@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using DRAVEVIO.Robotics.AW.PowerSources;
+using DRAVEVIO.Robotics.AW.PowerSources.Arcitec;
 using DRAVEVIO.Robotics.Controllers;
+using DRAVEVIO.Robotics.Tps.Controls;
+using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -49,6 +53,25 @@ namespace Arcitec.Tests
             window.Show();
             Application.DoEvents();
             return window;
+        }
+
+        /// <summary>The desktop as the host starts it: IsCompatible recorded as the weld system's IoState, shown, activated.</summary>
+        public static IntegratedPSViewArcitec ShowDesktop(out Form window)
+        {
+            WeldSystem weldSystem = new Process().ActiveWeldSystem;
+            IntegratedPSViewArcitec desktop = new IntegratedPSViewArcitec();
+            weldSystem.IoState = desktop.IsCompatible(weldSystem.Definition);
+            window = Show(desktop);
+            desktop.Activate();
+            return desktop;
+        }
+
+        /// <summary>Clicks the desktop's picture button and gives the view it shows over the desktop.</summary>
+        public static GTPUMasterDialog OpenFromDesktop(IntegratedPSViewArcitec desktop, int button)
+        {
+            Find<TpsCtrlPicButtonEx>(desktop)[button].PerformClick();
+            Application.DoEvents();
+            return (GTPUMasterDialog)desktop.Controls[0];
         }
 
         /// <summary>Every control of type T under the root, in the order they were added.</summary>
