@@ -85,14 +85,6 @@ namespace Arcitec.Tests
         }
 
         /// <summary>Answers the one open message box and gives its text.</summary>
-        private static string Answer(DialogResult answer)
-        {
-            GTPUMessageBox box = GTPUMessageBox.Open.Single();
-            box.Click(answer);
-            Application.DoEvents();
-            return box.Text;
-        }
-
         /// <summary>The editor's list as "name value unit".</summary>
         private static List<string> Parameters(ArcitecViewDataModifier edit)
         {
@@ -159,11 +151,11 @@ namespace Arcitec.Tests
                 Assert.False(desk.List.Enabled);
 
                 desk.Enter("100");
-                Assert.Equal("The schedule number must be from 1 to 99.", Answer(DialogResult.OK));
+                Assert.Equal("The schedule number must be from 1 to 99.", TestEnvironment.Answer(DialogResult.OK));
                 desk.Enter("x");
-                Assert.Equal("Not a valid schedule number.", Answer(DialogResult.OK));
+                Assert.Equal("Not a valid schedule number.", TestEnvironment.Answer(DialogResult.OK));
                 desk.Enter("4");
-                Assert.Equal("The schedule number is already in use.", Answer(DialogResult.OK));
+                Assert.Equal("The schedule number is already in use.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.NotNull(numPad.Parent);
 
                 desk.Enter("6");
@@ -192,9 +184,9 @@ namespace Arcitec.Tests
                 desk.List.Tap(2);
                 desk.Menu(Duplicate);
                 desk.Enter("9");
-                Assert.Equal("The schedule number is already in use.", Answer(DialogResult.OK));
+                Assert.Equal("The schedule number is already in use.", TestEnvironment.Answer(DialogResult.OK));
                 desk.Enter("8");
-                Assert.Equal("Super pulse needs an odd schedule number below 96. The copy is saved in normal mode.", Answer(DialogResult.OK));
+                Assert.Equal("Super pulse needs an odd schedule number below 96. The copy is saved in normal mode.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Equal(Device.Schedules[3].Take(2 + 104), Device.Schedules[8]);
                 Assert.Equal("8", desk.Selected);
 
@@ -214,10 +206,10 @@ namespace Arcitec.Tests
             {
                 desk.List.Tap(3);
                 desk.Menu(Delete);
-                Assert.Equal("Delete schedule 10?", Answer(DialogResult.No));
+                Assert.Equal("Delete schedule 10?", TestEnvironment.Answer(DialogResult.No));
                 Assert.True(Device.Schedules.ContainsKey(10));
                 desk.Menu(Delete);
-                Answer(DialogResult.Yes);
+                TestEnvironment.Answer(DialogResult.Yes);
                 Assert.False(Device.Schedules.ContainsKey(10));
                 Assert.Equal(new[] { "1", "2", "3-4", "96", "97", "98", "99" }, desk.Entries);
                 Assert.Equal("96", desk.Selected);
@@ -262,7 +254,7 @@ namespace Arcitec.Tests
                 {
                     numPad.Target.Text = wrong;
                     numPad.Ok();
-                    Assert.Equal("The value must be a number from 59.06 to 984.25.", Answer(DialogResult.OK));
+                    Assert.Equal("The value must be a number from 59.06 to 984.25.", TestEnvironment.Answer(DialogResult.OK));
                     Assert.NotNull(numPad.Parent);
                 }
                 numPad.Target.Text = "984.25";

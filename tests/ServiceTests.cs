@@ -41,13 +41,6 @@ namespace Arcitec.Tests
             return TestEnvironment.Find<ArcitecViewDataModifier>(schedules)[0];
         }
 
-        private static void Answer(DialogResult answer)
-        {
-            Assert.Single(GTPUMessageBox.Open);
-            GTPUMessageBox.Open[0].Click(answer);
-            Application.DoEvents();
-        }
-
         [Fact]
         public void InfoResetAndAddressChange()
         {
@@ -84,11 +77,11 @@ namespace Arcitec.Tests
                 }
                 Assert.Equal(1, device.Mode);
                 buttons[0].PerformClick();
-                Answer(DialogResult.No);
+                TestEnvironment.Answer(DialogResult.No);
                 Assert.Equal(1, device.Mode);
                 Assert.Equal(90, device.WorkingValue(1, 21));
                 buttons[0].PerformClick();
-                Answer(DialogResult.Yes);
+                TestEnvironment.Answer(DialogResult.Yes);
                 Assert.Equal(0, device.Mode);
                 Assert.Equal(80, device.WorkingValue(1, 21));
 
@@ -99,13 +92,13 @@ namespace Arcitec.Tests
                 Assert.Equal("21", numPad.Target.Text);
                 numPad.ActionItem.PerformClick();
                 Assert.Contains("21", GTPUMessageBox.Open[0].Text);
-                Answer(DialogResult.OK);
+                TestEnvironment.Answer(DialogResult.OK);
                 foreach (string refused in new[] { "64", "-1" })
                 {
                     numPad.Target.Text = refused;
                     numPad.ActionItem.PerformClick();
                     Assert.Contains("0 to 63", GTPUMessageBox.Open[0].Text);
-                    Answer(DialogResult.OK);
+                    TestEnvironment.Answer(DialogResult.OK);
                 }
                 numPad.Target.Text = "x";
                 numPad.ActionItem.PerformClick();
@@ -115,7 +108,7 @@ namespace Arcitec.Tests
                 numPad.ActionItem.PerformClick();
                 Assert.Null(numPad.Parent);
                 Assert.Contains("from 21 to 30", GTPUMessageBox.Open[0].Text);
-                Answer(DialogResult.Yes);
+                TestEnvironment.Answer(DialogResult.Yes);
                 Assert.Equal(30, device.Address);
             }
         }

@@ -58,15 +58,6 @@ namespace Arcitec.Tests
         }
 
         /// <summary>Clicks the answer of the one message box shown and returns its text.</summary>
-        private static string Answer(DialogResult answer)
-        {
-            Assert.Single(GTPUMessageBox.Open);
-            GTPUMessageBox box = GTPUMessageBox.Open[0];
-            box.Click(answer);
-            Application.DoEvents();
-            return box.Text;
-        }
-
         private static GraphCtrl Graph(Control editor)
         {
             return TestEnvironment.Find<GraphCtrl>(editor)[0];
@@ -116,7 +107,7 @@ namespace Arcitec.Tests
             editor = OpenEditor(out window);
             using (window)
             {
-                Assert.Equal("Schedule 98 is missing. It holds a point of the synergic line.", Answer(DialogResult.OK));
+                Assert.Equal("Schedule 98 is missing. It holds a point of the synergic line.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.True(Choices(editor).All(c => !c.Enabled));
                 Assert.False(Item(editor, "Create line").Enabled);
                 Assert.False(Item(editor, "Save as...").Enabled);
@@ -141,18 +132,18 @@ namespace Arcitec.Tests
                 choices[2].SelectedIndex = 4; // User wire size 1
                 Assert.True(create.Enabled);
                 create.PerformClick();
-                Assert.Equal("The synergic line is created.", Answer(DialogResult.OK));
+                Assert.Equal("The synergic line is created.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Contains(Device.Lines, l => l.User && l.Method == 1 && l.Material == 2 && l.Gas == 1 && l.WireSize == 5);
                 int lines = Device.Lines.Count;
 
                 // It exists: Yes replaces it (delete, then create).
                 create.PerformClick();
-                Assert.Equal("The synergic line already exists. Replace it?", Answer(DialogResult.Yes));
-                Assert.Equal("The synergic line is created.", Answer(DialogResult.OK));
+                Assert.Equal("The synergic line already exists. Replace it?", TestEnvironment.Answer(DialogResult.Yes));
+                Assert.Equal("The synergic line is created.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Equal(lines, Device.Lines.Count);
                 Assert.Contains(Device.Lines, l => l.User && l.Material == 2 && l.WireSize == 5);
                 create.PerformClick();
-                Answer(DialogResult.No);
+                TestEnvironment.Answer(DialogResult.No);
                 Assert.Equal(lines, Device.Lines.Count);
             }
 
@@ -166,7 +157,7 @@ namespace Arcitec.Tests
                 other.DeleteSchedule(99);
                 Choices(editor)[1].SelectedIndex = 3;
                 Item(editor, "Create line").PerformClick();
-                Assert.Equal("The points of the line are missing. Store them in schedules 96 to 99 first.", Answer(DialogResult.OK));
+                Assert.Equal("The points of the line are missing. Store them in schedules 96 to 99 first.", TestEnvironment.Answer(DialogResult.OK));
             }
 
             // Replacing the line that the working data uses: the device refuses the delete.
@@ -178,8 +169,8 @@ namespace Arcitec.Tests
                 Choices(editor)[0].SelectedIndex = 4;
                 Choices(editor)[2].SelectedIndex = 1;
                 Item(editor, "Create line").PerformClick();
-                Answer(DialogResult.Yes);
-                Assert.Equal("The existing synergic line could not be replaced.", Answer(DialogResult.OK));
+                TestEnvironment.Answer(DialogResult.Yes);
+                Assert.Equal("The existing synergic line could not be replaced.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Contains(Device.Lines, l => l.User && l.Material == 5);
             }
 
@@ -190,7 +181,7 @@ namespace Arcitec.Tests
             {
                 Choices(editor)[1].SelectedIndex = 3;
                 Item(editor, "Create line").PerformClick();
-                Assert.Equal("No more user-defined lines can be created.", Answer(DialogResult.OK));
+                Assert.Equal("No more user-defined lines can be created.", TestEnvironment.Answer(DialogResult.OK));
             }
 
             // Points whose wire feed speed does not rise: out of range.
@@ -200,7 +191,7 @@ namespace Arcitec.Tests
             {
                 Choices(editor)[1].SelectedIndex = 3;
                 Item(editor, "Create line").PerformClick();
-                Assert.Equal("The line cannot be calculated: its points are out of range.", Answer(DialogResult.OK));
+                Assert.Equal("The line cannot be calculated: its points are out of range.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Equal(1, Device.Lines.Count(l => l.User));
             }
         }
@@ -237,7 +228,7 @@ namespace Arcitec.Tests
                 list.Tap(pulse);
                 Assert.True(delete.Enabled);
                 delete.PerformClick();
-                Assert.Equal("Delete the selected user-defined synergic line?", Answer(DialogResult.Yes));
+                Assert.Equal("Delete the selected user-defined synergic line?", TestEnvironment.Answer(DialogResult.Yes));
                 Assert.Empty(GTPUMessageBox.Open);
                 Assert.DoesNotContain(Device.Lines, l => l.Method == 2 && l.Gas == 4);
                 Assert.Equal(2, list.Items.Count);
@@ -246,8 +237,8 @@ namespace Arcitec.Tests
                 // The line that the working data uses stays.
                 list.Tap(list.Items.Cast<System.Windows.Forms.ListViewItem>().ToList().FindIndex(i => i.Text == "Rapid arc"));
                 delete.PerformClick();
-                Answer(DialogResult.Yes);
-                Assert.Equal("The line is in use by the current settings and cannot be deleted.", Answer(DialogResult.OK));
+                TestEnvironment.Answer(DialogResult.Yes);
+                Assert.Equal("The line is in use by the current settings and cannot be deleted.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Equal(2, list.Items.Count);
                 Assert.Contains(Device.Lines, l => l.Method == 3 && l.WireSize == 6);
             }
@@ -300,7 +291,7 @@ namespace Arcitec.Tests
                 GTPUOpenFileDialog open = (GTPUOpenFileDialog)editor.Controls[0];
                 open.FileName = "HOME:/HOME/pulse.syl";
                 open.ActionItem.PerformClick();
-                Assert.Equal("Schedules 96 to 99 already exist. Replace them?", Answer(DialogResult.Yes));
+                Assert.Equal("Schedules 96 to 99 already exist. Replace them?", TestEnvironment.Answer(DialogResult.Yes));
                 Assert.Null(open.Parent);
                 Assert.Equal(point96, Device.Schedules[96]);
                 Assert.Equal(point97, Device.Schedules[97]);
@@ -314,8 +305,8 @@ namespace Arcitec.Tests
                 Item(editor, "Open...").PerformClick();
                 open.FileName = "HOME:/HOME/notes.syl";
                 open.ActionItem.PerformClick();
-                Answer(DialogResult.Yes);
-                Assert.Equal("The synergic line file could not be opened.", Answer(DialogResult.OK));
+                TestEnvironment.Answer(DialogResult.Yes);
+                Assert.Equal("The synergic line file could not be opened.", TestEnvironment.Answer(DialogResult.OK));
                 Assert.Same(editor, open.Parent);
                 Assert.Equal(point96, Device.Schedules[96]);
                 open.CancelItem.PerformClick();
@@ -329,7 +320,7 @@ namespace Arcitec.Tests
             editor = OpenEditor(out window);
             using (window)
             {
-                Assert.Equal("Schedule 96 is missing. It holds a point of the synergic line.", Answer(DialogResult.OK));
+                Assert.Equal("Schedule 96 is missing. It holds a point of the synergic line.", TestEnvironment.Answer(DialogResult.OK));
                 Item(editor, "Open...").PerformClick();
                 GTPUOpenFileDialog open = (GTPUOpenFileDialog)editor.Controls[0];
                 open.FileName = "HOME:/HOME/line.syl";

@@ -74,6 +74,15 @@ namespace Arcitec.Tests
             return (GTPUMasterDialog)desktop.Controls[0];
         }
 
+        /// <summary>Clicks the answer on the one message box shown and gives its text.</summary>
+        public static string Answer(DialogResult answer)
+        {
+            GTPUMessageBox box = Assert.Single(GTPUMessageBox.Open);
+            box.Click(answer);
+            Application.DoEvents();
+            return box.Text;
+        }
+
         /// <summary>Every control of type T under the root, in the order they were added.</summary>
         public static List<T> Find<T>(Control root) where T : Control
         {
