@@ -447,19 +447,17 @@ namespace DRAVEVIO.Robotics.AW.PowerSources
     /// The application settings of the power sources, per power source id and product code, in the
     /// file HOME:/IntegratedPowerSource.xml on the controller; empty defaults when there is none.
     /// Every handler works on one store per controller (a view changes it through its own handler,
-    /// another handler saves it or reloads it); a new handler loads the file when it is new to the
-    /// store (another controller, or the file written by someone else since).
+    /// another handler saves it or reloads it); the first handler for a controller loads the file.
     /// </summary>
     public class ApplicationSettingsHandler
     {
         public const string FileName = "HOME:/IntegratedPowerSource.xml";
         private static readonly List<PowerSourceApplicationSettings> _configs = new List<PowerSourceApplicationSettings>();
         private static VirtualController _loadedFor;
-        private static DateTime _fileTime;
 
         public ApplicationSettingsHandler()
         {
-            if (_loadedFor != VirtualController.Current || _fileTime != FileTime())
+            if (_loadedFor != VirtualController.Current)
             {
                 Load();
             }
@@ -470,7 +468,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources
         {
             _configs.Clear();
             _loadedFor = VirtualController.Current;
-            _fileTime = FileTime();
             string path = VirtualController.Current.LocalPath(FileName);
             if (!File.Exists(path))
             {
@@ -543,7 +540,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources
                     }
                 }
                 doc.Save(VirtualController.Current.LocalPath(FileName));
-                _fileTime = FileTime();
                 return true;
             }
             catch (Exception ex)
@@ -551,11 +547,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources
                 Diagnostics.Debug.WriteLine(ex, this, "Save");
                 return false;
             }
-        }
-
-        private static DateTime FileTime()
-        {
-            return File.GetLastWriteTimeUtc(VirtualController.Current.LocalPath(FileName));
         }
 
         private static XmlElement Append(XmlElement parent, string name, string text)
