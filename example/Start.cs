@@ -48,20 +48,15 @@ namespace ArcitecStart
 
         static void Tune(IntegratedPSViewArcitec view, string ioUnitName, double value)
         {
-            // The tuning keys, when none are chosen yet: every tunable one, as the tuning-attributes view keeps them.
-            ArcitecManager manager = new ArcitecManager();
-            manager.Open(ioUnitName);
-            ApplicationSettingsHandler settings = new ApplicationSettingsHandler();
-            PowerSourceApplicationSettings config = settings.GetConfig(manager.PowerSourceIdentifier, manager.ProductCode);
-            if (config.TuningKeys.Count == 0)
-            {
-                config.TuningKeys.AddRange(manager.GetTuningParamKeys());
-                settings.Save();
-            }
-
             using (ITune tune = view.CreateTuningPlugin())
             {
                 TuningVariable[] variables = tune.QueryVariables();
+                if (variables.Length == 0)
+                {
+                    Console.WriteLine("No tuning attributes are chosen. Choose them in the desktop under Service functions, Customize, Edit tuning parameters.");
+                    return;
+                }
+
                 tune.Start();
                 tune.NewWeldSegment();
                 WeldData weldData = new WeldData();
@@ -79,6 +74,8 @@ namespace ArcitecStart
                 tune.WriteVariable(first);
                 tune.ReadVariable(first.Name, out first);
                 Console.WriteLine("Wrote {0} to {1}, read back {2} {3}", value, first.NameToDisplay, first.Value, first.Unit);
+                ArcitecManager manager = new ArcitecManager();
+                manager.Open(ioUnitName);
                 ArcitecDataInfo dataInfo = manager.GetDataInfo(first.Name);
                 Console.WriteLine("Schedule {0} in the power source: attribute {1} = {2} (raw, resolution {3})", schedule, dataInfo.AttributeId,
                     PowerSourceSimulator.For(ioUnitName).ScheduleValue(schedule, 1, dataInfo.AttributeId), dataInfo.Resolution);

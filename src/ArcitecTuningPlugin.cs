@@ -501,6 +501,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			if (dataInfoFound.Count == 0)
 			{
 				//no variables for tuning, return
+				m_tuningVars = new TuningVariable[0];
 				return;
 			}
 

@@ -376,7 +376,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 else
                 {   // Get text for standard material.
                     resHelper.GetValueResourceId(2, material, unitsSufix, out 
-                                                 valueResourceId, out paramResourceId);
+                                                 paramResourceId, out valueResourceId);
                     fullMaterialText = ResourceManager.GetString(valueResourceId);
                     materialText = ResourceManager.GetString(paramResourceId);
                 }

@@ -210,7 +210,8 @@ namespace Arcitec.Tests
         [Fact]
         public void ExportWritesTheChosenSchedulesAsTextAndCsvInTheWeldSystemsUnits()
         {
-            TestEnvironment.Load(c => c.Replace("SI_UNITS", "US_UNITS"), null);
+            // Schedule 1 with user-defined material 1 and wire size 2.
+            TestEnvironment.Load(c => c.Replace("SI_UNITS", "US_UNITS"), p => p.Replace("<Instance>4=2 20=195", "<Instance>2=5 4=6 20=195"));
             ArcitecViewBackupRestore view = Open();
             Click(view.Menu.MenuItems[0]);
             ArcitecViewExport export = Over<ArcitecViewExport>(view);
@@ -244,6 +245,8 @@ namespace Arcitec.Tests
                 csv.Where(l => l.StartsWith("Wire feed speed,")));
             Assert.Contains("Method,Short/spray arc,-,\"Short/spray arc, 4-point line\"", csv);
             Assert.Contains("Wire size,.045 in,-,", csv);
+            Assert.Contains("Material,User material 1,-,User material 1", csv);
+            Assert.Contains("Wire size,User wire size 2,-,", csv);
             Assert.Contains("Burnback time,0.10,s,", csv);
 
             // The same rows as aligned columns: the second column starts at one offset in every line.

@@ -338,7 +338,7 @@ namespace Arcitec.Tests
                 List<ComboBox> boxes = TestEnvironment.Find<ComboBox>(setup);
                 Func<int, string[]> choices = i => boxes[i].Items.Cast<string>().ToArray();
                 Assert.False(mode.Enabled);
-                Assert.Equal(new[] { "Short/spray arc", "Pulse", "Rapid arc" }, choices(0));
+                Assert.Equal(new[] { "Short/spray arc", "Pulse", "Controlled short arc" }, choices(0));
                 Assert.Equal(new[] { "Fe (Mild steel)", "CrNi (Stainless steel)", "AlMg (Aluminium AlMg)", "AlSi (Aluminium AlSi)", "User material 1" }, choices(1));
                 Assert.Equal("1.0 mm", boxes[3].Text);
 

@@ -156,15 +156,20 @@ namespace Arcitec.Tests
                 keys.Tap(1);
                 attributes.CancelItem.PerformClick();
 
-                // Down, Up, Rename (context menu), Delete (context menu).
+                // Down, Up, Rename and Delete from the context menu of the group held.
                 masking.Menu.MenuItems[3].PerformClick();
                 Assert.Equal(new[] { "View 2", "Weld" }, Texts(groups));
                 masking.Menu.MenuItems[2].PerformClick();
                 Assert.Equal(new[] { "Weld", "View 2" }, Texts(groups));
+                groups.Tap(1);
+                groups.Hold(0);
                 groups.ContextMenu.MenuItems[2].PerformClick();
                 pad.SelectedText = "Main";
                 pad.ActionItem.PerformClick();
+                Assert.Equal(new[] { "Main", "View 2" }, Texts(groups));
                 groups.Tap(1);
+                groups.Hold(1);
+                Assert.Null(attributes.Parent); // a hold on the selected group does not open it
                 groups.ContextMenu.MenuItems[0].PerformClick();
                 Assert.Equal(new[] { "Main" }, Texts(groups));
                 masking.ActionItem.PerformClick();

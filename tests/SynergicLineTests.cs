@@ -86,7 +86,7 @@ namespace Arcitec.Tests
                 Assert.Equal("Wire feed speed", graph.AxesX.Text);
                 Assert.Equal("Voltage", graph.AxesY.Text);
                 List<ComboBox> choices = Choices(editor);
-                Assert.Equal(new[] { "Mild steel", "Stainless steel", "Aluminium AlMg", "Aluminium AlSi", "User material 1", "User material 2" }, Texts(choices[0]));
+                Assert.Equal(new[] { "Fe", "CrNi", "AlMg", "AlSi", "User material 1", "User material 2" }, Texts(choices[0]));
                 Assert.Equal(new[] { "Ar+CO2", "CO2", "Ar", "User gas 1", "User gas 2" }, Texts(choices[1]));
                 Assert.Equal(new[] { "0.8 mm", "1.0 mm", "1.2 mm", "1.6 mm", "User wire size 1", "User wire size 2" }, Texts(choices[2]));
                 Assert.True(choices.All(c => c.Enabled));
@@ -199,7 +199,7 @@ namespace Arcitec.Tests
         [Fact]
         public void UserDefinedLinesListsTheDevicesUserLinesAndDeletesOne()
         {
-            // Working data: Rapid arc, Stainless steel, CO2, user wire size 2, a user line; one user line per method.
+            // Working data: Controlled short arc, Stainless steel, CO2, user wire size 2, a user line; one user line per method.
             TestEnvironment.Load(null, p => p
                 .Replace("position=\"0\" values=\"1-3\" default=\"1\"", "position=\"0\" values=\"1-3\" default=\"3\"")
                 .Replace("position=\"1\" values=\"lines\" default=\"1\"", "position=\"1\" values=\"lines\" default=\"2\"")
@@ -218,7 +218,7 @@ namespace Arcitec.Tests
                 ListView list = TestEnvironment.Find<ListView>(linesView)[0];
                 List<string> rows = list.Items.Cast<System.Windows.Forms.ListViewItem>()
                     .Select(i => string.Join(" | ", i.SubItems.Cast<System.Windows.Forms.ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToList();
-                Assert.Equal(new[] { "Pulse | Mild steel | User gas 1 | 1.2 mm", "Rapid arc | Stainless steel | CO2 | User wire size 2",
+                Assert.Equal(new[] { "Controlled short arc | Stainless steel | CO2 | User wire size 2", "Pulse | Mild steel | User gas 1 | 1.2 mm",
                     "Short/spray arc | User material 1 | Ar+CO2 | 1.0 mm" }, rows.OrderBy(r => r));
                 Assert.Equal(new[] { 3, 2, 2, 6 }, new[] { 1, 2, 3, 4 }.Select(id => Device.WorkingValue(1, id)));
 
@@ -235,7 +235,7 @@ namespace Arcitec.Tests
                 Assert.False(delete.Enabled);
 
                 // The line that the working data uses stays.
-                list.Tap(list.Items.Cast<System.Windows.Forms.ListViewItem>().ToList().FindIndex(i => i.Text == "Rapid arc"));
+                list.Tap(list.Items.Cast<System.Windows.Forms.ListViewItem>().ToList().FindIndex(i => i.Text == "Controlled short arc"));
                 delete.PerformClick();
                 TestEnvironment.Answer(DialogResult.Yes);
                 Assert.Equal("The line is in use by the current settings and cannot be deleted.", TestEnvironment.Answer(DialogResult.OK));
@@ -298,7 +298,8 @@ namespace Arcitec.Tests
                 Assert.Equal(point98, Device.Schedules[98]);
                 Assert.Contains("Pulse", TestEnvironment.Find<Label>(editor).ConvertAll(l => l.Text));
                 Assert.Equal(new[] { 5.0f, 12.0f }, Graph(editor).Points.Cast<PointF>().Select(p => p.X));
-                Assert.Equal(new[] { "Mild steel", "CO2", "1.2 mm" }, choices.Select(c => c.Text));
+                Assert.Equal(new[] { "Fe", "CO2", "1.2 mm" }, choices.Select(c => c.Text));
+                Assert.Contains("Mild steel", TestEnvironment.Find<Label>(editor).ConvertAll(l => l.Text));
 
                 // A file that is not a synergic line file.
                 File.WriteAllText(TestEnvironment.Disk("/HOME/notes.syl"), "not a synergic line");

@@ -1,6 +1,6 @@
 // Stand-in for the pendant UI toolkit of the host: the list with single selection by tap. A tap
 // selects the item (and toggles its check box in a list with check boxes) and raises ItemActivate;
-// tap and hold raises TapAndHold and opens the ContextMenu.
+// tap and hold raises TapAndHold, selects the item as a tap does (ItemActivate) and opens the ContextMenu.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -81,6 +81,18 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             Tap(index, true);
         }
 
+        /// <summary>Does what a user's tap and hold on item <paramref name="index"/> does before the
+        /// context menu opens: raises TapAndHold, then selects the item as a tap does (ItemActivate),
+        /// leaving its check box as it is.</summary>
+        public void Hold(int index)
+        {
+            if (TapAndHold != null)
+            {
+                TapAndHold(this, EventArgs.Empty);
+            }
+            Tap(index, false);
+        }
+
         private void Tap(int index, bool toggle)
         {
             if (index < 0 || index >= Items.Count)
@@ -135,9 +147,9 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                 System.Windows.Forms.ListViewItem hit = GetItemAt(e.X, e.Y);
                 if (hit != null)
                 {
-                    SelectedIndex = hit.Index;
+                    Hold(hit.Index);
                 }
-                if (TapAndHold != null)
+                else if (TapAndHold != null)
                 {
                     TapAndHold(this, EventArgs.Empty);
                 }
