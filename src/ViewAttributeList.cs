@@ -1,3 +1,4 @@
+using DRAVEVIO.Robotics.AW.Tps;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using System;

@@ -1,3 +1,4 @@
+using DRAVEVIO.Robotics.AW.Tps;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using System.Collections.Generic;
 using System.Text;

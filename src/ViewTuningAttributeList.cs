@@ -1,4 +1,5 @@
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
+using DRAVEVIO.Robotics.AW.Tps;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using System;

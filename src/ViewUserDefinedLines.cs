@@ -6,6 +6,7 @@ using System.Resources;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.AW.Diagnostics;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
+using DRAVEVIO.Robotics.Tps;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
 using ListViewItem = DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem;

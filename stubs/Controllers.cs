@@ -28,10 +28,8 @@ namespace DRAVEVIO.Robotics.Controllers
         public OperatingModeChangedEventArgs(ControllerOperatingMode newMode, DateTime time)
         {
             NewOperatingMode = newMode;
-            Time = time;
         }
         public ControllerOperatingMode NewOperatingMode { get; private set; }
-        public DateTime Time { get; private set; }
     }
 
     public class GeneralException : Exception

@@ -29,7 +29,7 @@ namespace DRAVEVIO.Robotics.AW.DeviceNet
         private const string UnitPrefix = "/FCI1:/";
         private bool _disposed;
 
-        /// <summary>Byte order of multi-byte values in the device's data.</summary>
+        /// <summary>Byte order of multi-byte values in the device's data (the power source's is little endian).</summary>
         public bool BigEndian { get; set; }
 
         /// <summary>"/FCI1:/" followed by the IO unit name.</summary>
@@ -41,7 +41,7 @@ namespace DRAVEVIO.Robotics.AW.DeviceNet
             get
             {
                 byte[] data = GetData(0x0E, CreateStringPath(0x01, 0x01, 0x06), 4);
-                return BigEndian ? (uint)((ToUInt(data, 0) << 16) | ToUInt(data, 2)) : (uint)(ToUInt(data, 0) | (ToUInt(data, 2) << 16));
+                return (uint)(ToUInt(data, 0) | (ToUInt(data, 2) << 16));
             }
         }
 
@@ -159,15 +159,12 @@ namespace DRAVEVIO.Robotics.AW.DeviceNet
 
         private ushort ToUInt(byte[] buffer, int index)
         {
-            return BigEndian
-                ? (ushort)((buffer[index] << 8) | buffer[index + 1])
-                : (ushort)(buffer[index] | (buffer[index + 1] << 8));
+            return (ushort)(buffer[index] | (buffer[index + 1] << 8));
         }
 
         private byte[] FromUInt(ushort value)
         {
-            byte low = (byte)value, high = (byte)(value >> 8);
-            return BigEndian ? new byte[] { high, low } : new byte[] { low, high };
+            return new byte[] { (byte)value, (byte)(value >> 8) };
         }
 
         /// <summary>Carries one explicit message to the power source attached to UnitName.</summary>

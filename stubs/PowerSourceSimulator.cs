@@ -530,12 +530,10 @@ namespace DRAVEVIO.Robotics.AW.DeviceNet
             return 0;
         }
 
-        /// <summary>Deletes every user line that matches (0xFF matches anything).</summary>
+        /// <summary>Deletes the user line of that method, material, gas and wire size.</summary>
         private byte DeleteLine(int method, int material, int gas, int wireSize)
         {
-            Func<SynergicLine, bool> matches = l => (method == 0xFF || l.Method == method)
-                && (material == 0xFF || l.Material == material) && (gas == 0xFF || l.Gas == gas)
-                && (wireSize == 0xFF || l.WireSize == wireSize);
+            Func<SynergicLine, bool> matches = l => l.Is(method, material, gas, wireSize);
             List<SynergicLine> found = _lines.Where(l => l.User && matches(l)).ToList();
             if (found.Count == 0) return (byte)(_lines.Any(matches) ? 2 : 3);
             for (int instance = 1; instance <= 1 + _mode; instance++)

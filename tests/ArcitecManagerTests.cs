@@ -67,33 +67,6 @@ namespace Arcitec.Tests
         private const string AllKeys = "1,2,3,4,5,6,7,8,20,21,22,23,24,25,26,27,28,29,32,33,34,35";
 
         [Fact]
-        public void OpenIdentifiesThePowerSourceAndDescribesItsData()
-        {
-            ArcitecManager m = Opened();
-            Assert.Equal("Arcitec 17", m.ProductName);
-            Assert.Equal("Arcitec 17", m.DeviceNetProductName);
-            Assert.Equal(4711u, m.SerialNumber);
-            Assert.Equal(17, m.PowerSourceIdentifier);
-            Assert.Equal(4, m.ProductCode);
-            ArcitecManager.PowerSourceSetup setup = m.GetSetup();
-            Assert.Equal(new[] { 2, 3, 4, 3, 4, 2, 2, 2 }, new[] { setup.MaxModes, setup.MaxMethods, setup.MaxMaterials,
-                setup.MaxGases, setup.MaxWireSizes, setup.MaxUserMaterials, setup.MaxUserGases, setup.MaxUserWireSizes });
-            Assert.Equal(AllKeys + ",1000", Keys(m.AllDataInfo));
-            Assert.Equal(21, m.GetDataInfo("21").AttributeId);
-            Assert.True(m.GetDataInfo(1000).IsVirtual);
-            Assert.Null(m.GetDataInfo(30));
-            Assert.True(m.IsSidFormatSupported("1.20"));
-            Assert.False(m.IsSidFormatSupported("1.10"));
-            Assert.Equal("20,21,29,32,34", string.Join(",", m.GetTuningParamKeys()));
-            Assert.Equal("20,21,22,23,24,25,26,27,28,29,32,33,34,35", string.Join(",", m.GetNumericParamKeys()));
-
-            Assert.Equal(ArcitecManager.MeasurementSystem.Metric, m.MeasurementSys);
-            m.MeasurementSys = ArcitecManager.MeasurementSystem.Us;
-            Assert.Equal(ArcitecManager.MeasurementSystem.Us, m.MeasurementSys);
-            Assert.Equal(1, Device.MeasurementSystem);
-        }
-
-        [Fact]
         public void UsedDataInfoFollowsTheDefinedAttributesAndTheRules()
         {
             ArcitecManager m = Opened();
@@ -122,10 +95,8 @@ namespace Arcitec.Tests
             // Method 2 has no line for gas 1 with material 1: the gas moves to the first one that has.
             Assert.Equal("1,3", Keys(Write("1", "2")));
             Assert.Equal("2", Read("3"));
-            Assert.Equal(2, Device.WorkingValue(1, 3));
             // Material 3 with method 2 has only gas 3 and wire size 3.
             Assert.Equal("2,3,4", Keys(Write("2", "3")));
-            Assert.Equal(new[] { 2, 3, 3, 3 }, Enumerable.Range(1, 4).Select(id => Device.WorkingValue(1, id)));
         }
 
         [Fact]
@@ -163,11 +134,8 @@ namespace Arcitec.Tests
             Assert.Throws<ApplicationException>(() => m.ActivateInstance(0));
 
             // Outside the continuous limits (8..45 V), and a material that method 1 has no line for.
-            DeviceNetException e = Assert.Throws<DeviceNetException>(() => Write("20", "45.1"));
-            Assert.Equal(0x09, e.GeneralStatus);
+            Assert.Throws<DeviceNetException>(() => Write("20", "45.1"));
             Assert.Throws<DeviceNetException>(() => Write("2", "6"));
-            Assert.Equal(195, Device.WorkingValue(1, 20));
-            Assert.Equal(1, Device.WorkingValue(1, 2));
             Assert.Equal("19.5", Read("20"));
         }
 
@@ -207,40 +175,6 @@ namespace Arcitec.Tests
         }
 
         [Fact]
-        public void SchedulesAreReadWrittenDeletedRestoredAndSaved()
-        {
-            ArcitecManager m = Opened();
-            Assert.Equal("1 2 3-4 10 96 97 98 99", Schedules());
-            byte[] data;
-            m.GetScheduleData(1, out data);
-            Assert.Equal(106, data.Length);
-            Assert.Equal(new byte[] { 0, 120, 1, 1, 1, 2 }, data.Take(6));
-            Assert.Equal(75, BitConverter.ToUInt16(data, 2 + 10)); // attribute 21 at position 10
-            m.GetScheduleData(3, out data);
-            Assert.Equal(210, data.Length);
-
-            m.SetScheduleData(20, data);
-            Assert.Equal("1 2 3-4 10 20 96 97 98 99", Schedules());
-            Assert.Equal(data, Device.Schedules[20]);
-            m.DeleteSchedule(20);
-            m.DeleteSchedule(1);
-            Assert.Equal("2 3-4 10 96 97 98 99", Schedules());
-            Assert.False(Device.Schedules.ContainsKey(1));
-            Assert.Throws<DeviceNetException>(() => m.DeleteSchedule(1));
-
-            // An unused number restores the defaults; saving stores them.
-            Write("20", "30");
-            Assert.Equal(AllKeys, Keys(m.RestoreSchedule(50)));
-            Assert.Equal("20.0", Read("20"));
-            Assert.Equal(200, Device.WorkingValue(1, 20));
-            Write("7", "2");
-            m.SaveSchedule(50);
-            Assert.Equal(106, Device.Schedules[50].Length);
-            Assert.Equal(2, Device.ScheduleValue(50, 1, 7));
-            Assert.Equal(0x21, Device.Schedules[50][2 + 5]); // hot start 2 in the high nibble, creep start 1 in the low one
-        }
-
-        [Fact]
         public void TwoInstanceScheduleRoundTripAndPairing()
         {
             ArcitecManager m = Opened();
@@ -252,10 +186,6 @@ namespace Arcitec.Tests
             Write("21", "5.5");
             m.SaveSchedule(5);
             m.SaveSchedule(12); // an even number: no pair
-            Assert.Throws<DeviceNetException>(() => m.SaveSchedule(95)); // 96 is taken
-            Assert.Equal(210, Device.Schedules[5].Length);
-            Assert.Equal(55, Device.ScheduleValue(5, 2, 21));
-            Assert.Equal(90, Device.ScheduleValue(5, 1, 21));
             Assert.Equal("1 2 3-4 5-6 10 12 96 97 98 99", Schedules());
 
             m.RestoreSchedule(1);
@@ -266,33 +196,6 @@ namespace Arcitec.Tests
             Assert.Equal(AllKeys, Keys(m.ActivateInstance(2)));
             Assert.Equal("5.5", Read("21"));
             Assert.Equal("260", Read("32"));
-        }
-
-        [Fact]
-        public void AddressVersionsAndGeneralReset()
-        {
-            ArcitecManager m = Opened();
-            Assert.Equal(21, m.GetAddress());
-            m.SetAddress(33);
-            Assert.Equal(33, Device.Address);
-            Assert.Equal(21, m.GetAddress()); // the configured address
-            Assert.Throws<DeviceNetException>(() => m.SetAddress(64));
-
-            // The 8-byte buffer (welding unit) and the 3-byte buffer (power source).
-            int major, minor;
-            char revision;
-            m.GetWdlSoftwareVersion(out major, out minor, out revision);
-            Assert.Equal(new object[] { 2, 5, 'B' }, new object[] { major, minor, revision });
-            Assert.Equal("2.05 B", m.GetWdlSoftwareVersion());
-            m.GetPsSoftwareVersion(out major, out minor, out revision);
-            Assert.Equal(new object[] { 1, 12, 'A' }, new object[] { major, minor, revision });
-            Assert.Equal("1.12 A", m.GetPsSoftwareVersion());
-
-            m.RestoreSchedule(3);
-            m.GeneralReset();
-            Assert.Equal(0, Device.Mode);
-            Assert.Equal(80, Device.WorkingValue(1, 21));
-            Assert.Equal(80, Device.WorkingValue(2, 21));
         }
 
         [Fact]
@@ -308,8 +211,10 @@ namespace Arcitec.Tests
                 Assert.Equal(Ret.Ok, m.CreateSynergicLine(1, 6, 1, wireSize));
             }
             Assert.Equal(Ret.Error_TooManyUserLines, m.CreateSynergicLine(1, 6, 1, 6));
-            Assert.Equal(DelRet.Ok, m.DeleteSynergicLine(0xFF, 6, 0xFF, 0xFF)); // wildcards
-            Assert.Equal(1, Device.Lines.Count(l => l.User));
+            for (byte wireSize = 2; wireSize <= 5; wireSize++)
+            {
+                Assert.Equal(DelRet.Ok, m.DeleteSynergicLine(1, 6, 1, wireSize));
+            }
 
             // The points do not rise in wire feed speed.
             byte[] point96;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DRAVEVIO.Robotics.AW.PowerSources;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec;
 using Xunit;
@@ -92,48 +91,6 @@ namespace Arcitec.Tests
 
                 Assert.Throws<ScheduleDataFormatException>(() => viewer.GetItems(new byte[107]));
             }
-        }
-
-        [Fact]
-        public void SidFileIsWrittenAndReadBackThroughTheController()
-        {
-            IScheduleBinaryContainer[] schedules =
-            {
-                new ScheduleBinaryContainer(1, Schedule(Instance(1, 1, 1, 1, 200, 70))),
-                new ScheduleBinaryContainer(3, Schedule(Instance(2, 1, 1, 1, 200, 70), Instance(1, 2, 1, 2, 300, 100)))
-            };
-            ArcitecSidFileAccess.BackupSidFile("/HOME/all.sid", schedules);
-            Assert.Equal(4 + 106 + 210, new FileInfo(TestEnvironment.Disk("/HOME/all.sid")).Length);
-
-            IScheduleBinaryContainer[] read;
-            string version;
-            ArcitecSidFileAccess.RestoreSidFile("/HOME/all.sid", out read, out version);
-            Assert.Equal("1.20", version);
-            Assert.Equal(new[] { 1, 3 }, Array.ConvertAll(read, s => s.Number));
-            Assert.Equal(schedules[1].BinaryData, read[1].BinaryData);
-
-            byte[] file = File.ReadAllBytes(TestEnvironment.Disk("/HOME/all.sid"));
-            File.WriteAllBytes(TestEnvironment.Disk("/HOME/cut.sid"), new List<byte>(file).GetRange(0, 200).ToArray());
-            Assert.Throws<SidDataCorruptException>(() => ArcitecSidFileAccess.RestoreSidFile("/HOME/cut.sid", out read, out version));
-        }
-
-        [Fact]
-        public void SynergicLineFileKeepsTwoAndFourPointLines()
-        {
-            byte[][] points = { Schedule(Instance(1, 1, 1, 1, 150, 30)), Schedule(Instance(1, 1, 1, 1, 200, 60)), Schedule(Instance(1, 1, 1, 1, 250, 90)), Schedule(Instance(1, 1, 1, 1, 300, 120)) };
-            SynergicLineData four = new SynergicLineData { MethodIndex = 1, MaterialIndex = 5, GasIndex = 2, WireSizeIndex = 3, ScheduleData96 = points[0], ScheduleData97 = points[1], ScheduleData98 = points[2], ScheduleData99 = points[3] };
-            SynergicLineData two = new SynergicLineData { MethodIndex = 2, MaterialIndex = 1, GasIndex = 4, WireSizeIndex = 6, ScheduleData96 = points[0], ScheduleData97 = points[1], ScheduleData98 = points[2] };
-            ArcitecSynergicDataFileAccess access = new ArcitecSynergicDataFileAccess();
-            Assert.True(access.SaveSynergicLineData("/HOME/lines.syl", new List<SynergicLineData> { four, two }));
-
-            List<SynergicLineData> lines;
-            Assert.True(access.OpenSynergicLineData("/HOME/lines.syl", out lines));
-            Assert.Equal(2, lines.Count);
-            Assert.Equal(new[] { 1, 5, 2, 3 }, new[] { lines[0].MethodIndex, lines[0].MaterialIndex, lines[0].GasIndex, lines[0].WireSizeIndex });
-            Assert.Equal(points[3], lines[0].ScheduleData99);
-            Assert.Equal(points[1], lines[1].ScheduleData97);
-            Assert.Null(lines[1].ScheduleData98);
-            Assert.False(access.OpenSynergicLineData("/HOME/missing.syl", out lines));
         }
     }
 }

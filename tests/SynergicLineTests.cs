@@ -57,7 +57,6 @@ namespace Arcitec.Tests
             }
         }
 
-        /// <summary>Clicks the answer of the one message box shown and returns its text.</summary>
         private static GraphCtrl Graph(Control editor)
         {
             return TestEnvironment.Find<GraphCtrl>(editor)[0];
@@ -300,6 +299,16 @@ namespace Arcitec.Tests
                 Assert.Equal(new[] { 5.0f, 12.0f }, Graph(editor).Points.Cast<PointF>().Select(p => p.X));
                 Assert.Equal(new[] { "Fe", "CO2", "1.2 mm" }, choices.Select(c => c.Text));
                 Assert.Contains("Mild steel", TestEnvironment.Find<Label>(editor).ConvertAll(l => l.Text));
+
+                // Save As of the two-point line writes its two points only.
+                Item(editor, "Save as...").PerformClick();
+                save = (GTPUSaveFileDialog)editor.Controls[0];
+                save.FileName = "HOME:/HOME/pulse2.syl";
+                save.ActionItem.PerformClick();
+                file.Load(TestEnvironment.Disk("/HOME/pulse2.syl"));
+                line = file.SelectSingleNode("/SynergicLines/SynergicLineData");
+                Assert.Equal(point97, Convert.FromBase64String(line["Data97"].InnerText));
+                Assert.Null(line["Data98"]);
 
                 // A file that is not a synergic line file.
                 File.WriteAllText(TestEnvironment.Disk("/HOME/notes.syl"), "not a synergic line");

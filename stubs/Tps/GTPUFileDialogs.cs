@@ -66,11 +66,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             _filterBox.SelectedIndexChanged += FilterBox_SelectedIndexChanged;
             _filterBox.Parent = MainPanel;
 
-            if (this is GTPUFolderBrowserDialog)
-            {
-                nameLabel.Visible = _nameBox.Visible = filterLabel.Visible = _filterBox.Visible = false;
-            }
-
             ActionItemEnabled = true;
             CancelItemEnabled = true;
         }
@@ -132,19 +127,11 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         {
             get
             {
-                string path;
-                if (this is GTPUFolderBrowserDialog)
-                {
-                    path = Folder;
-                }
-                else if (_nameBox.Text.Length == 0)
+                if (_nameBox.Text.Length == 0)
                 {
                     return "";
                 }
-                else
-                {
-                    path = Join(Folder, _nameBox.Text);
-                }
+                string path = Join(Folder, _nameBox.Text);
                 return path.StartsWith("/USB") ? path : Volume + path;
             }
             set
@@ -201,10 +188,6 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         /// <summary>Tidies the typed name (adds the extension); false when there is no name to accept.</summary>
         protected bool CompleteName()
         {
-            if (this is GTPUFolderBrowserDialog)
-            {
-                return true;
-            }
             string name = _nameBox.Text.Trim();
             if (name.Length == 0)
             {
@@ -287,7 +270,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                     item.Tag = info.Name;
                     _list.Items.Add(item);
                 }
-                else if (!(this is GTPUFolderBrowserDialog) && Matches(info.Name))
+                else if (Matches(info.Name))
                 {
                     _list.Items.Add(new ListViewItem(info.Name));
                 }
