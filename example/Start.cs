@@ -5,7 +5,8 @@
  * puts the view in a 640x390 window, activates it and runs the message loop.
  * With the arguments "tune <value>" it runs the view's tuning plug-in instead, as the host's tuning
  * window does: query, start, new weld segment, read, write the value to the first variable, and
- * prints the variables, the value read back and the schedule's value in the power source.
+ * prints the variables, the value read back and the schedule's value in the power source; with no
+ * tuning attributes chosen it says where to choose them and ends.
  */
 using System;
 using System.Drawing;
