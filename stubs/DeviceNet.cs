@@ -29,7 +29,8 @@ namespace DRAVEVIO.Robotics.AW.DeviceNet
         private const string UnitPrefix = "/FCI1:/";
         private bool _disposed;
 
-        /// <summary>Byte order of multi-byte values in the device's data (the power source's is little endian).</summary>
+        /// <summary>Byte order that the caller sets (ArcitecAccess: little endian); the simulated power source's
+        /// data is little endian, and that is how this stand-in reads and writes it.</summary>
         public bool BigEndian { get; set; }
 
         /// <summary>"/FCI1:/" followed by the IO unit name.</summary>

@@ -81,16 +81,19 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             Tap(index, true);
         }
 
-        /// <summary>Does what a user's tap and hold on item <paramref name="index"/> does before the
-        /// context menu opens: raises TapAndHold, then selects the item as a tap does (ItemActivate),
-        /// leaving its check box as it is.</summary>
+        /// <summary>Does what a user's tap and hold on item <paramref name="index"/> (-1: off the items)
+        /// does before the context menu opens: raises TapAndHold, then selects the item as a tap does
+        /// (ItemActivate), leaving its check box as it is.</summary>
         public void Hold(int index)
         {
             if (TapAndHold != null)
             {
                 TapAndHold(this, EventArgs.Empty);
             }
-            Tap(index, false);
+            if (index >= 0)
+            {
+                Tap(index, false);
+            }
         }
 
         private void Tap(int index, bool toggle)
@@ -145,14 +148,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
             if (e.Button == MouseButtons.Right)
             {
                 System.Windows.Forms.ListViewItem hit = GetItemAt(e.X, e.Y);
-                if (hit != null)
-                {
-                    Hold(hit.Index);
-                }
-                else if (TapAndHold != null)
-                {
-                    TapAndHold(this, EventArgs.Empty);
-                }
+                Hold(hit != null ? hit.Index : -1);
                 if (ContextMenu != null && ContextMenu.MenuItems.Count > 0)
                 {
                     MenuItem.ShowPopup(ContextMenu.MenuItems, this, e.Location, false);
