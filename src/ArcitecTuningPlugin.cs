@@ -65,6 +65,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			}
 			catch (Exception ex)
 			{
+				Dispose();
 				throw new GeneralException(ex, "ArcitecTuningPlugin::Constructor", "", null);
 			}
 
@@ -213,7 +214,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					return;
 				}
 
-				if (m_tuningVars.Length == 0)
+				if (m_tuningVars == null || m_tuningVars.Length == 0)
 				{
 					return;
 				}

@@ -348,6 +348,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             catch(Exception ex)
             {
                 ExceptionHandler.TraceHandledSystemExceptions(this, "RestoreSidFile 2", ex);
+                _progressView.CloseMe();
                 GTPUMessageBox.Show(this, null, ResourceManager.GetString("ARCITEC_TXT_MSG_RESTORE_FAILED"), Text, MessageBoxIcon.Hand, MessageBoxButtons.OK);
                 return;
             }
@@ -378,16 +379,21 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
             // Read the schedules on the load power source
             scheduleBuffers = new IScheduleBinaryContainer[scheduleCount];
-            for (int i = 0; i < scheduleCount; i++)
+            try
             {
-                int startNumber = existingSchedules[i].StartNumber;
-                _arcitecManager.GetScheduleData(startNumber, out scheduleData);
-                scheduleBuffers[i] = new ScheduleBinaryContainer(startNumber, scheduleData);
+                for (int i = 0; i < scheduleCount; i++)
+                {
+                    int startNumber = existingSchedules[i].StartNumber;
+                    _arcitecManager.GetScheduleData(startNumber, out scheduleData);
+                    scheduleBuffers[i] = new ScheduleBinaryContainer(startNumber, scheduleData);
 
-                _progressView.Value = i + 1;
+                    _progressView.Value = i + 1;
+                }
             }
-
-            _progressView.CloseMe();
+            finally
+            {
+                _progressView.CloseMe();
+            }
         }
 
         /// <summary>
@@ -602,7 +608,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             if (me.DialogResult == DialogResult.Yes)
             {
                 // Replace old file. Start backup process
-                ExecuteBackup((AW.PowerSources.ScheduleInformationList)me.State);
+                try
+                {
+                    ExecuteBackup((AW.PowerSources.ScheduleInformationList)me.State);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionHandler.TraceHandledSystemExceptions(this, "FileAlreadyExistsMessageBox_Closing", ex);
+                    DisplayCommunicationLostMessage();
+                }
             }
         }
 

@@ -912,6 +912,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             _setupPicButtonEx.DownImage = setupDownImage;
 
             brush.Dispose();
+            imageAttributes.Dispose();
             setupUpGraphics.Dispose();
             setupDownGraphics.Dispose();
 
@@ -982,6 +983,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 {
                     ExceptionHandler.TraceHandledSystemExceptions(this, "UpdateSetupWindow", ex);
                     DisplayCommunicationLostMessage();
+                    _setupView.EventsEnabled = true;
                     return;
                 }
                 _setupView.SetAvailableMaterials(limit);
@@ -999,6 +1001,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 {
                     ExceptionHandler.TraceHandledSystemExceptions(this, "UpdateSetupWindow", ex);
                     DisplayCommunicationLostMessage();
+                    _setupView.EventsEnabled = true;
                     return;
                 }
                 _setupView.SetAvailableGases(limit);
@@ -1016,6 +1019,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 {
                     ExceptionHandler.TraceHandledSystemExceptions(this, "UpdateSetupWindow", ex);
                     DisplayCommunicationLostMessage();
+                    _setupView.EventsEnabled = true;
                     return;
                 }
                 _setupView.SetAvailableWireSizes(limit);
@@ -1459,6 +1463,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             catch
             {
+                ClosedataNumPadWrapper(DialogResult.Cancel);
                 DisplayCommunicationLostMessage();
                 return;
             }
@@ -1790,6 +1795,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             catch
             {
+                DisplayCommunicationLostMessage();
             }
 
             // Proceed with closing.

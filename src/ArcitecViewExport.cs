@@ -450,9 +450,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				// Save to selected file and delete the temp file.
 				using (Controller controller = new Controller())
 				{
-					controller.FileSystem.PutFile(tempPath, _fileDialog.FileName);
+					try
+					{
+						controller.FileSystem.PutFile(tempPath, _fileDialog.FileName);
+					}
+					finally
+					{
+						File.Delete(tempPath);
+					}
 				}
-				File.Delete(tempPath);
 			}
 			catch (Exception ex)
 			{

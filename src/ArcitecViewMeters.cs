@@ -241,10 +241,11 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {
 				{
 					StopMeasureSubscription();
 					DisposeSignals();
+					_currentWeldSystemSignals = new WeldSystemSignals();
 				}
 				else if(! weldSystemSignals.Equals(_currentWeldSystemSignals)) // If system has changed
 				{
-					bool subscrStart = _measureSubscriptionActivated; // Is subscription active?
+					bool subscrStart = _measureSubscriptionActivated || Parent != null; // Is subscription active, or is the view shown?
 					StopMeasureSubscription();
 					DisposeSignals();
 
@@ -428,7 +429,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {
 		try
 		{
 			base.OnActiveWeldSystemChanged(sender, e);
-			UpdateWeldSystemGui(sender, e);
+			ActiveWeldSystemChangedGui(sender, e);
 		}
 		catch(System.Exception exc)
 		{

@@ -280,12 +280,17 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 this._allUserLinesView.Text = ResourceManager.GetString("ARCITEC_TXT_CAPTION_ALL_USER_DEFINED_LINES");
                 try
                 {
-                    _arcitecManager.Open(_process.ActiveWeldSystem.Definition.IoUnitName);
+                    if (_arcitecManager.Open(_process.ActiveWeldSystem.Definition.IoUnitName) != IOState.Ok)
+                    {
+                        throw new ApplicationException("Communication failed");
+                    }
 
                     InitSetupStrings();
                 }
                 catch
                 {
+                    DisplayCommunicationLostMessage();
+                    return;
                 }
                 UpdateDataFromSchedules();
                 _generateDefaultFileName = true;

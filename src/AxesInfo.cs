@@ -145,12 +145,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			for (int i=0; i<_screenPoints.Length; i++)
 			{
 				int x = _screenPoints[i].X - imgHalCx;
-				int y = _screenPoints[i].Y - imgHalCx;
+				int y = _screenPoints[i].Y - height/2;
 
 				System.Drawing.Rectangle rect = new System.Drawing.Rectangle(x, y, width, height);
 				g.DrawImage(DotImage, rect, 0, 0, width, height,
 					System.Drawing.GraphicsUnit.Pixel, imgAttrib);
 			}
+			imgAttrib.Dispose();
 
 			// Draw letters
 			for (int i=0; i<_screenPoints.Length; i++)
@@ -194,6 +195,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				new System.Drawing.Rectangle(ImageLeft,ImageTop,width,height);
 			e.Graphics.DrawImage(img,rect,0,0,width,height, System.Drawing.GraphicsUnit.Pixel,
 				imgAttrib);
+			imgAttrib.Dispose();
 		}
 
 		protected override void OnMouseDown(System.Windows.Forms.MouseEventArgs e)

@@ -543,7 +543,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			{
 				if (InvokeRequired)
 				{
-					BeginInvoke(new IsCompatibleDelegate(IsCompatible), new object[] {weldSystem});
+					return (IOState)Invoke(new IsCompatibleDelegate(IsCompatible), new object[] {weldSystem});
 				}
 
 				result = _arcitecManager.Open(weldSystem.IoUnitName);

@@ -114,9 +114,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			infoGroupbox.Refresh();
 
 			// Save the orignal values
-			string[] saveWeldMethod = new string[3];
-			string[] saveMaterial = new string[3];
-			string[] saveWireSize = new string[3];
+			string[] saveWeldMethod = new string[maxMethods];
+			string[] saveMaterial = new string[maxMethods];
+			string[] saveWireSize = new string[maxMethods];
 			try
 			{
 				ArcitecDataInfo weldMethodDataInfo = arcitecManager.GetDataInfo(1);

@@ -8,6 +8,7 @@ using DRAVEVIO.Robotics.AW.DeviceNet;
 using DRAVEVIO.Robotics.AW.PowerSources;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec;
 using DRAVEVIO.Robotics.AW.PowerSources.Controls;
+using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Xunit;
@@ -110,6 +111,14 @@ namespace Arcitec.Tests
             Click(save.ActionItem);
             Assert.Equal("The file bkp21.sid already exists. Replace it?", Answer(DialogResult.No));
             Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/bkp21.sid")));
+
+            // The link is lost before the Yes: a message, and the file stays.
+            Click(save.ActionItem);
+            VirtualController.Current.FindIoUnit("AW_PS1").Running = false;
+            Answer(DialogResult.Yes);
+            Assert.Equal("Communication with the power source on I/O unit AW_PS1 is lost.", Answer(DialogResult.OK));
+            Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/bkp21.sid")));
+            VirtualController.Current.FindIoUnit("AW_PS1").Running = true;
 
             Click(save.ActionItem);
             Answer(DialogResult.Yes);

@@ -22,6 +22,24 @@ namespace Arcitec.Tests
             }
             Assert.Equal(1, PowerSourceSimulator.For("AW_PS1").MeasurementSystem);
 
+            // Asked from another thread, the shown view checks on its own thread, once, and answers.
+            TestEnvironment.Load(c => c.Replace("SI_UNITS", "US_UNITS"), null);
+            IntegratedPSViewArcitec shown = new IntegratedPSViewArcitec();
+            using (TestEnvironment.Show(shown))
+            {
+                IOState state = IOState.Error;
+                System.Threading.Thread worker = new System.Threading.Thread(() => state = shown.IsCompatible(weldSystem.Definition));
+                worker.Start();
+                Assert.False(worker.Join(300));
+                Assert.Equal(0, PowerSourceSimulator.For("AW_PS1").MeasurementSystem);
+                while (worker.IsAlive)
+                {
+                    Application.DoEvents();
+                }
+                Assert.Equal(IOState.Ok, state);
+                Assert.Equal(1, PowerSourceSimulator.For("AW_PS1").MeasurementSystem);
+            }
+
             TestEnvironment.Load(c => c.Replace("VendorId=\"4699\"", "VendorId=\"4700\""), null);
             using (IntegratedPSViewArcitec view = new IntegratedPSViewArcitec())
             {

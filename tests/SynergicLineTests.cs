@@ -8,6 +8,7 @@ using DRAVEVIO.Robotics.AW.DeviceNet;
 using DRAVEVIO.Robotics.AW.PowerSources;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
+using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using Xunit;
@@ -110,6 +111,16 @@ namespace Arcitec.Tests
                 Assert.True(Choices(editor).All(c => !c.Enabled));
                 Assert.False(Item(editor, "Create line").Enabled);
                 Assert.False(Item(editor, "Save as...").Enabled);
+            }
+
+            // The link lost before the editor opens: its message.
+            TestEnvironment.Load();
+            IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
+            using (window)
+            {
+                VirtualController.Current.FindIoUnit("AW_PS1").Running = false;
+                TestEnvironment.Find<TpsCtrlPicButtonEx>(desktop)[1].PerformClick();
+                Assert.Equal("Communication with the power source on I/O unit AW_PS1 is lost.", TestEnvironment.Answer(DialogResult.OK));
             }
         }
 
