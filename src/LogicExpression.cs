@@ -141,7 +141,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 foreach (Match operandMatch in andMatches)
                 {
                     int leftParenMatches = _PrecedenceLeftMatchRegex.Matches(expression.Substring(0, operandMatch.Index)).Count;
-                    int rightParenMatches = _PrecedenceRightMatchRegex.Matches(expression.Substring(0, operandMatch.Index)).Count;
+                    // The match may start with the closing parenthesis of the group on its left.
+                    int rightParenMatches = _PrecedenceRightMatchRegex.Matches(expression.Substring(0, operandMatch.Index + 1)).Count;
                     int precedenceLevel = leftParenMatches - rightParenMatches;
                     
                     if (firstRun || (_leftToRight && precedenceLevel <= rightMostPrecedenceLevel)

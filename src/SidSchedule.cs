@@ -55,9 +55,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             _items = items;
 
             // The last item's Instance is used as the count. Single-instance schedules number
-            // their items 0, so this yields 0 for them, and 2 for a two-instance schedule whose
-            // items are numbered 1 and 2. An empty list throws here because the index becomes -1.
-            _noOfInstances = items[items.Count -1].Instance;
+            // their items 0, so they count 1, and a two-instance schedule whose items are numbered
+            // 1 and 2 counts 2. An empty list counts 0.
+            _noOfInstances = items.Count == 0 ? 0 : Math.Max(1, items[items.Count -1].Instance);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using DRAVEVIO.Robotics.AW.DeviceNet;
 using DRAVEVIO.Robotics.AW.PowerSources;
+using DRAVEVIO.Robotics.AW.PowerSources.Arcitec;
 using DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device;
 using Xunit;
 using Ret = DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device.ArcitecManager.CreateSynergicLineRetValue;
@@ -119,6 +120,11 @@ namespace Arcitec.Tests
             Assert.Equal("6.1", Read("21"));
             m.ActivateInstance(1);
             Assert.Equal("7.5", Read("21"));
+            // An attribute kept in instance 2 (singletonIndex 2), written while instance 1 is active.
+            ArcitecDataInfo singleton = new ArcitecDataInfo(new PsAttribute { Key = "21", AttributeId = 21, Resolution = 0.1f, SignalType = Signal.Continous, DataType = TypeCode.UInt16, SingletonIndex = 2 });
+            m.Write(singleton, "6.3");
+            Assert.Equal("6.3", m.Read(singleton));
+            Assert.Equal("7.5", Read("21"));
 
             Write("1000", "0");
             Assert.Equal(0, Device.Mode);
@@ -150,6 +156,8 @@ namespace Arcitec.Tests
             Assert.Equal(45f, voltage.Max, 3);
             Assert.Equal(5f, Limit("24").Max, 3);
             Assert.Equal(-50f, Limit("29").Min, 3);
+            // An attribute defined with resolution 0 keeps the raw limits.
+            Assert.Equal(-50f, m.GetLimit(new ArcitecDataInfo(new PsAttribute { AttributeId = 29, SignalType = Signal.Continous, DataType = TypeCode.Int16 })).Min, 3);
             Assert.Equal("1,2,3", Values(Limit("1")));
             Assert.Equal("1,2,3", Values(Limit("5")));
             Assert.Equal("1,2", Values(Limit("6")));

@@ -22,6 +22,7 @@ namespace Arcitec.Tests
             Assert.False(plain.Calc(values));
             Assert.True(new LogicExpression("{a} OR ({b} AND {c})").Calc(values));
             Assert.True(new LogicExpression("({b} AND {c}) OR {a}").Calc(values));
+            Assert.False(new LogicExpression("({b} OR {c}) AND ({c} OR {a})").Calc(values));
             Assert.Throws<ApplicationException>(() => new LogicExpression("{a} AND {x}").Calc(values));
         }
 
@@ -79,6 +80,7 @@ namespace Arcitec.Tests
                 Assert.Equal("ARCITEC_TXT_DATA_VALUE_0007_01", items[7].Value);
                 Assert.Equal("250", items[32].Value);
                 Assert.False(items.ContainsKey(22));
+                Assert.Equal(1, single.NumberOfInstances);
 
                 ISidSchedule pair = viewer.GetItems(Schedule(Instance(2, 1, 1, 1, 200, 70), Instance(1, 2, 1, 2, 300, 100)));
                 Assert.Equal(2, pair.NumberOfInstances);

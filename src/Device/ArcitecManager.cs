@@ -816,7 +816,18 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath(0x66,
             (byte) dataInfo.SingletonIndex,
             (byte) dataInfo.AttributeId), sendValue, out receivedData);
-          return ParseAndUpdateModifiedParameters(receivedData, false);
+          // The reply belongs to the SingletonIndex instance, where Read looks for the value, so
+          // it is parsed as that instance and the active instance is put back afterwards.
+          int activeInstance = _instance;
+          _instance = dataInfo.SingletonIndex;
+          try
+          {
+            return ParseAndUpdateModifiedParameters(receivedData, false);
+          }
+          finally
+          {
+            _instance = activeInstance;
+          }
         }
         else
         {
@@ -1663,7 +1674,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           float max = 0;
           // Continuous limits are two values of the physical type, min then max, each multiplied
           // by the resolution. UInt16 {50, 300} with resolution 0.1 gives 5 to 30, and resolution
-          // 0 makes both limits 0.
+          // 0 keeps the raw values, as ReadAbsolute does.
           switch (typeCode)
           {
             case TypeCode.Byte:
@@ -1684,7 +1695,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
             default:
               throw new ApplicationException("Unknown data type");
           }
-          limit = new DataLimit(min*resolution, max*resolution);
+          limit = resolution != 0 ? new DataLimit(min*resolution, max*resolution) : new DataLimit(min, max);
         }
         return limit;
       }
