@@ -15,13 +15,17 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         private static List<SidDataParser> _SidDataParsers;
 
         private static int _RefCount = 0;
+        private static readonly object _RefCountLock = new object();
         public ArcitecSetup()
         {
-            if (_RefCount++ == 0)
+            lock (_RefCountLock)
             {
-                _PowerSourceInfos = new List<PowerSourceInfo>();
-                _SidDataParsers = new List<SidDataParser>();
-                ReadSetupInformation();            
+                if (_RefCount++ == 0)
+                {
+                    _PowerSourceInfos = new List<PowerSourceInfo>();
+                    _SidDataParsers = new List<SidDataParser>();
+                    ReadSetupInformation();            
+                }
             }
         }
         ~ArcitecSetup()
@@ -57,14 +61,17 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         }
         private void Dispose(bool disposing)
         {
-            if (!_isDisposed)
+            lock (_RefCountLock)
             {
-                if (--_RefCount <= 0)
+                if (!_isDisposed)
                 {
-                    _PowerSourceInfos = null;
-                    _RefCount = 0;
+                    if (--_RefCount <= 0)
+                    {
+                        _PowerSourceInfos = null;
+                        _RefCount = 0;
+                    }
+                    _isDisposed = true;
                 }
-                _isDisposed = true;
             }
         }
         #endregion

@@ -31,12 +31,14 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             // by folder or extension use the same temp file.
             string filePath = "/temp/" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".tmp";
 
-            FileStream fs = File.Open(filePath, FileMode.Create, FileAccess.Write);
-            BinaryWriter bw = new BinaryWriter(fs);
+            using (FileStream fs = File.Open(filePath, FileMode.Create, FileAccess.Write))
+            {
+                BinaryWriter bw = new BinaryWriter(fs);
 
-            bw.Write(binaryData);
-            bw.Close();
-            fs.Close();
+                bw.Write(binaryData);
+                bw.Close();
+                fs.Close();
+            }
 
             using (Controller rc = new Controller())
             {
@@ -81,17 +83,20 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
             }
 
-            FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(fs);
-            int lengthOfFile = (Int32)fs.Length;
-            byte[] fileData = new byte[lengthOfFile];
-            br.Read(fileData, 0, lengthOfFile);
+            byte[] fileData;
+            using (FileStream fs = File.Open(filePath, FileMode.Open, FileAccess.Read))
+            {
+                BinaryReader br = new BinaryReader(fs);
+                int lengthOfFile = (Int32)fs.Length;
+                fileData = new byte[lengthOfFile];
+                br.Read(fileData, 0, lengthOfFile);
 
-            br.Close();
-            fs.Close();
+                br.Close();
+                fs.Close();
+            }
 
             // Only the downloaded .tmp copy is deleted, so a /USB source file is left untouched.
-            if (filePath.EndsWith(".tmp"))
+            if (filePath != fileName)
             {
                 File.Delete(filePath);
             }

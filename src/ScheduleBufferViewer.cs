@@ -45,8 +45,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             Int32 dataSize = scheduleData.Length;
             // The version is the second byte divided by 100. The en-US culture makes sure the
             // separator is a point whatever the device locale, so for example a byte of 110 gives
-            // "1.10" and matches the comparisons below.
-            string version = (scheduleData[1] / 100F).ToString("0.00", new System.Globalization.CultureInfo("en-US"));
+            // "1.10" and matches the comparisons below. A buffer too short to hold it has no
+            // version and is rejected below.
+            string version = dataSize < 2 ? "" : (scheduleData[1] / 100F).ToString("0.00", new System.Globalization.CultureInfo("en-US"));
 
             // Every layout is 2 version bytes followed by fixed-size instances: 120 = 2 + 2 × 59,
             // 61 = 2 + 59, 55 = 2 + 53, 106 = 2 + 104 and 210 = 2 + 2 × 104. Any other pairing of

@@ -1624,8 +1624,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       try
       {
         // data must be integer text in range for the physical type. FormatException and
-        // OverflowException are logged and not rethrown, leaving receivedData null, while other
-        // failures are rethrown.
+        // OverflowException are logged and rethrown, as other failures are.
         switch (typeCode)
         {
           case TypeCode.Byte:
@@ -1644,10 +1643,12 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       catch (FormatException fe)
       {
         Debug.WriteLine(fe, this, "WriteRaw");
+        throw fe;
       }
       catch (OverflowException oe)
       {
         Debug.WriteLine(oe, this, "WriteRaw");
+        throw oe;
       }
       catch (Exception e)
       {
