@@ -816,7 +816,18 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath(0x66,
             (byte) dataInfo.SingletonIndex,
             (byte) dataInfo.AttributeId), sendValue, out receivedData);
-          return ParseAndUpdateModifiedParameters(receivedData, false);
+          // The reply belongs to the SingletonIndex instance, where Read looks for the value, so
+          // it is parsed as that instance and the active instance is put back afterwards.
+          int activeInstance = _instance;
+          _instance = dataInfo.SingletonIndex;
+          try
+          {
+            return ParseAndUpdateModifiedParameters(receivedData, false);
+          }
+          finally
+          {
+            _instance = activeInstance;
+          }
         }
         else
         {
@@ -1613,8 +1624,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       try
       {
         // data must be integer text in range for the physical type. FormatException and
-        // OverflowException are logged and not rethrown, leaving receivedData null, while other
-        // failures are rethrown.
+        // OverflowException are logged and rethrown, as other failures are.
         switch (typeCode)
         {
           case TypeCode.Byte:
@@ -1633,10 +1643,12 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       catch (FormatException fe)
       {
         Debug.WriteLine(fe, this, "WriteRaw");
+        throw fe;
       }
       catch (OverflowException oe)
       {
         Debug.WriteLine(oe, this, "WriteRaw");
+        throw oe;
       }
       catch (Exception e)
       {
@@ -1663,7 +1675,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           float max = 0;
           // Continuous limits are two values of the physical type, min then max, each multiplied
           // by the resolution. UInt16 {50, 300} with resolution 0.1 gives 5 to 30, and resolution
-          // 0 makes both limits 0.
+          // 0 keeps the raw values, as ReadAbsolute does.
           switch (typeCode)
           {
             case TypeCode.Byte:
@@ -1684,7 +1696,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
             default:
               throw new ApplicationException("Unknown data type");
           }
-          limit = new DataLimit(min*resolution, max*resolution);
+          limit = resolution != 0 ? new DataLimit(min*resolution, max*resolution) : new DataLimit(min, max);
         }
         return limit;
       }
