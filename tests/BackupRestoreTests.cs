@@ -100,31 +100,31 @@ namespace Arcitec.Tests
         {
             TestEnvironment.Load();
             PowerSourceSimulator device = PowerSourceSimulator.For("AW_PS1");
-            File.WriteAllText(TestEnvironment.Disk("/HOME/bkp21.sid"), "old");
+            File.WriteAllText(TestEnvironment.Disk("/HOME/backup.sid"), "old");
             ArcitecViewBackupRestore view = Open();
             TestEnvironment.Find<TpsCtrlPicButtonEx>(view)[0].PerformClick();
             ViewFileAccess save = Over<ViewFileAccess>(view);
             Assert.Equal("/HOME/backup_" + DateTime.Now.ToString("yyMMdd") + ".sid", FileText(save));
 
-            Browse(save, "bkp21");
-            Assert.Equal("/HOME/bkp21.sid", FileText(save));
+            Browse(save, "backup");
+            Assert.Equal("/HOME/backup.sid", FileText(save));
             Click(save.ActionItem);
-            Assert.Equal("The file bkp21.sid already exists. Replace it?", Answer(DialogResult.No));
-            Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/bkp21.sid")));
+            Assert.Equal("The file backup.sid already exists. Replace it?", Answer(DialogResult.No));
+            Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/backup.sid")));
 
             // The link is lost before the Yes: a message, and the file stays.
             Click(save.ActionItem);
             VirtualController.Current.FindIoUnit("AW_PS1").Running = false;
             Answer(DialogResult.Yes);
             Assert.Equal("Communication with the power source on I/O unit AW_PS1 is lost.", Answer(DialogResult.OK));
-            Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/bkp21.sid")));
+            Assert.Equal("old", File.ReadAllText(TestEnvironment.Disk("/HOME/backup.sid")));
             VirtualController.Current.FindIoUnit("AW_PS1").Running = true;
 
             Click(save.ActionItem);
             Answer(DialogResult.Yes);
             Assert.Null(save.Parent);
             Assert.Null(view.Parent);
-            IScheduleBinaryContainer[] file = new SidFileData().GetScheduleData(File.ReadAllBytes(TestEnvironment.Disk("/HOME/bkp21.sid")));
+            IScheduleBinaryContainer[] file = new SidFileData().GetScheduleData(File.ReadAllBytes(TestEnvironment.Disk("/HOME/backup.sid")));
             Assert.Equal(device.Schedules.Keys, file.Select(s => s.Number));
             Assert.All(file, s => Assert.Equal(device.Schedules[s.Number], s.BinaryData));
             Assert.Equal(210, file.Single(s => s.Number == 3).BinaryData.Length);
@@ -161,7 +161,7 @@ namespace Arcitec.Tests
                 .Replace("<Schedule number=\"3\">", "<Schedule number=\"33\">"));
             PowerSourceSimulator device = PowerSourceSimulator.For("AW_PS1");
             Assert.NotEqual(saved.Keys, device.Schedules.Keys);
-            File.WriteAllBytes(TestEnvironment.Disk("/HOME/bkp22.sid"), file);
+            File.WriteAllBytes(TestEnvironment.Disk("/HOME/restore.sid"), file);
             ArcitecViewBackupRestore view = Open();
             TestEnvironment.Find<TpsCtrlPicButtonEx>(view)[1].PerformClick();
             ViewFileAccess open = Over<ViewFileAccess>(view);
@@ -173,8 +173,8 @@ namespace Arcitec.Tests
                 messages.Add(progress.Message);
             };
             Assert.False(open.ActionItem.Enabled);
-            Browse(open, "bkp22.sid");
-            Assert.Equal("/HOME/bkp22.sid", FileText(open));
+            Browse(open, "restore.sid");
+            Assert.Equal("/HOME/restore.sid", FileText(open));
             Click(open.ActionItem);
             Assert.Equal(new[] { "Erasing schedule memory..." }, messages);
             Assert.Equal("Restoring schedules...", progress.Message);
@@ -195,7 +195,7 @@ namespace Arcitec.Tests
             List<byte> sid106 = new List<byte> { 0, 56, 0, 106, 1 };
             sid106.AddRange(new byte[53]);
             // A block cut short, a header without blocks (no version to read), a SID 1.06 file.
-            string[] names = { "cut22.sid", "empty22.sid", "old22.sid" };
+            string[] names = { "cut.sid", "empty.sid", "old.sid" };
             byte[][] contents = { new byte[] { 0, 110, 0, 120, 104, 1, 1, 2, 3 }, new byte[] { 0, 2, 0, 120 }, sid106.ToArray() };
             string[] messages = { "The SID file is corrupt.", "The SID file has an unknown version.", "The power source does not support this SID file format." };
             for (int i = 0; i < 3; i++)
@@ -242,11 +242,11 @@ namespace Arcitec.Tests
                 Click(export.ActionItem);
                 GTPUSaveFileDialog dialog = Over<GTPUSaveFileDialog>(export);
                 dialog.FilterIndex = type;
-                dialog.FileName = "exp23";
+                dialog.FileName = "export";
                 Click(dialog.ActionItem);
             }
-            string[] txt = File.ReadAllLines(TestEnvironment.Disk("/HOME/exp23.txt"));
-            string[] csv = File.ReadAllLines(TestEnvironment.Disk("/HOME/exp23.csv"));
+            string[] txt = File.ReadAllLines(TestEnvironment.Disk("/HOME/export.txt"));
+            string[] csv = File.ReadAllLines(TestEnvironment.Disk("/HOME/export.csv"));
             Assert.Equal(new[] { "Schedule,1,,", "Schedule,3,," }, csv.Where(l => l.StartsWith("Schedule,")));
             Assert.Equal(new[] { "Instance,1,,", "Instance,2,," }, csv.Where(l => l.StartsWith("Instance,")));
             // Wire feed speeds 7.5, 9.0 and 5.0 m/min in inches per minute.

@@ -19,7 +19,7 @@ using MenuItem = DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem;
 
 namespace Arcitec.Tests
 {
-    /// <summary>J5-J10: the Schedules view from the desktop, its editor and the setup.</summary>
+    /// <summary>The Schedules view from the desktop, its editor and the setup.</summary>
     public class ScheduleTests
     {
         /// <summary>The desktop in a window with the Schedules view opened by its button.</summary>

@@ -49,7 +49,7 @@ namespace Arcitec.Tests
             IntegratedPSViewArcitec desktop = TestEnvironment.ShowDesktop(out window);
             using (window)
             {
-                // J15: a unit that does not answer gives no device info and no service tab.
+                // A unit that does not answer gives no device info and no service tab.
                 VirtualController.Current.FindIoUnit("AW_PS1").Running = false;
                 ArcitecViewServiceFunctions view = OpenService(desktop, 1);
                 Assert.False(TestEnvironment.Find<TabControl>(view)[0].SelectedTab.Enabled);
@@ -69,7 +69,7 @@ namespace Arcitec.Tests
                 Assert.True(TestEnvironment.Find<TabControl>(view)[0].SelectedTab.Enabled);
                 List<TpsButton> buttons = TestEnvironment.Find<TpsButton>(view);
 
-                // J16: No leaves the working data as it is, Yes sets it back to the defaults.
+                // No leaves the working data as it is, Yes sets it back to the defaults.
                 using (ArcitecManager manager = new ArcitecManager())
                 {
                     manager.Open("AW_PS1");
@@ -85,7 +85,7 @@ namespace Arcitec.Tests
                 Assert.Equal(0, device.Mode);
                 Assert.Equal(80, device.WorkingValue(1, 21));
 
-                // J17: the numpad starts at the current address; the same address, one outside 0-63
+                // The numpad starts at the current address; the same address, one outside 0-63
                 // and a non-number are refused and keep the numpad open; Yes sends the new address.
                 buttons[1].PerformClick();
                 IntegratedPowerSourceNumPad numPad = TestEnvironment.Find<IntegratedPowerSourceNumPad>(view)[0];

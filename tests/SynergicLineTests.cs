@@ -18,7 +18,7 @@ using MenuItem = DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem;
 
 namespace Arcitec.Tests
 {
-    /// <summary>J11-J14: the synergic line editor from the desktop's Synergic lines button.</summary>
+    /// <summary>The synergic line editor from the desktop's Synergic lines button.</summary>
     public class SynergicLineTests
     {
         private static PowerSourceSimulator Device
