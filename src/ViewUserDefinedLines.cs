@@ -114,42 +114,42 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			infoGroupbox.Refresh();
 
 			// Save the orignal values
-			string[] saveWeldMethod = new string[maxMethods];
 			string[] saveMaterial = new string[maxMethods];
+			string[] saveGas = new string[maxMethods];
 			string[] saveWireSize = new string[maxMethods];
 			try
 			{
-				ArcitecDataInfo weldMethodDataInfo = arcitecManager.GetDataInfo(1);
-				ArcitecDataInfo materialDataInfo = arcitecManager.GetDataInfo(2);
-				ArcitecDataInfo wireSizeDataInfo = arcitecManager.GetDataInfo(3);
-				ArcitecDataInfo gasTypDataInfo = arcitecManager.GetDataInfo(4);
-				string[] original = { arcitecManager.ReadAbsolute(weldMethodDataInfo), arcitecManager.ReadAbsolute(materialDataInfo), arcitecManager.ReadAbsolute(wireSizeDataInfo), arcitecManager.ReadAbsolute(gasTypDataInfo) };
+				ArcitecDataInfo weldMethodDataInfo = arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Method);
+				ArcitecDataInfo materialDataInfo = arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Material);
+				ArcitecDataInfo gasDataInfo = arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Gas);
+				ArcitecDataInfo wireSizeDataInfo = arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.WireSize);
+				string[] original = { arcitecManager.ReadAbsolute(weldMethodDataInfo), arcitecManager.ReadAbsolute(materialDataInfo), arcitecManager.ReadAbsolute(gasDataInfo), arcitecManager.ReadAbsolute(wireSizeDataInfo) };
 				for (int weldMethod=1; weldMethod <= maxMethods; weldMethod++)
 				{
 					arcitecManager.Write(weldMethodDataInfo, weldMethod.ToString());
-					saveWeldMethod[weldMethod-1]    = arcitecManager.ReadAbsolute(materialDataInfo);
-					saveMaterial[weldMethod-1]      = arcitecManager.ReadAbsolute(wireSizeDataInfo);
-					saveWireSize[weldMethod-1]      = arcitecManager.ReadAbsolute(gasTypDataInfo);
+					saveMaterial[weldMethod-1]    = arcitecManager.ReadAbsolute(materialDataInfo);
+					saveGas[weldMethod-1]      = arcitecManager.ReadAbsolute(gasDataInfo);
+					saveWireSize[weldMethod-1]      = arcitecManager.ReadAbsolute(wireSizeDataInfo);
 
 					DataLimit materialLimit = arcitecManager.GetLimit(materialDataInfo);
 					float part = (float)20/(float)materialLimit.Count;
 					for (int material=0; material<materialLimit.Count; material++)
 					{
 						arcitecManager.Write(materialDataInfo,materialLimit[material].ToString());
-						DataLimit wireSizeLimit = arcitecManager.GetLimit(wireSizeDataInfo);
+						DataLimit gasLimit = arcitecManager.GetLimit(gasDataInfo);
 
-						for (int gasTyp=0; gasTyp<wireSizeLimit.Count; gasTyp++)
+						for (int gasTyp=0; gasTyp<gasLimit.Count; gasTyp++)
 						{
-							arcitecManager.Write(wireSizeDataInfo,wireSizeLimit[gasTyp].ToString());
-							DataLimit gasLimit = arcitecManager.GetLimit(gasTypDataInfo);
+							arcitecManager.Write(gasDataInfo,gasLimit[gasTyp].ToString());
+							DataLimit wireSizeLimit = arcitecManager.GetLimit(wireSizeDataInfo);
 
-							for (int wireSize=0; wireSize<gasLimit.Count; wireSize++)
+							for (int wireSize=0; wireSize<wireSizeLimit.Count; wireSize++)
 							{
 								int lineType = weldMethod;
 
 								int mi = materialLimit[material];
-								int gt = wireSizeLimit[gasTyp];
-								int ws = gasLimit[wireSize];
+								int gt = gasLimit[gasTyp];
+								int ws = wireSizeLimit[wireSize];
 								//don't add the non-userdefined lines	
 								if((mi>maxMaterials) || (gt>maxGases) || (ws>maxWireSizes))
 
@@ -167,35 +167,32 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 									string strWeldingMethod;
 									string strMaterial;
 
-									string methodPrefix = arcitecManager.AllDataInfo.GetDataInfo(1).ValueResourceIdPrefix;
+									string methodPrefix = arcitecManager.AllDataInfo.GetDataInfo((int)ArcitecDataComponents.AttributeId.Method).ValueResourceIdPrefix;
 
-									ah.GetValueResourceId(1,lineType,"",methodPrefix,out weldingMethod,out strWeldingMethod);
+									ah.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Method,lineType,"",methodPrefix,out weldingMethod,out strWeldingMethod);
 									if(mi>maxMaterials)
 									{
-										int muCount = mi-maxMaterials;
-										materialResId = String.Format("ARCITEC_TXT_DATA_VALUE_0002_UD{0}",muCount);
+										materialResId = String.Format("ARCITEC_TXT_DATA_VALUE_0002_UD{0}", mi-maxMaterials);
 									}
 									else
 									{
-										ah.GetValueResourceId(2,mi, out strMaterial, out materialResId);
+										ah.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Material,mi, out strMaterial, out materialResId);
 									}
 									if(gt>maxGases)
 									{
-										int ugCount = gt-maxGases;
-										gasType = String.Format("ARCITEC_TXT_DATA_VALUE_0003_UD{0}",ugCount);
+										gasType = String.Format("ARCITEC_TXT_DATA_VALUE_0003_UD{0}", gt-maxGases);
 									}
 									else
 									{
-										ah.GetValueResourceId(3,gt, out gasType);
+										ah.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Gas,gt, out gasType);
 									}
 									if(ws>maxWireSizes)
 									{
-										int uwsCount = ws-maxWireSizes;
-										wireSizeResId = String.Format("ARCITEC_TXT_DATA_VALUE_0004_UD{0}",uwsCount);
+										wireSizeResId = String.Format("ARCITEC_TXT_DATA_VALUE_0004_UD{0}", ws-maxWireSizes);
 									}
 									else
 									{
-										ah.GetValueResourceId(4,ws, out wireSizeResId);
+										ah.GetValueResourceId((int)ArcitecDataComponents.AttributeId.WireSize,ws, out wireSizeResId);
 									}
 
 									string wmString = ResourceManager.GetString(weldingMethod);
@@ -230,15 +227,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				for (int weldMethod=maxMethods; weldMethod > 0; weldMethod--)
 				{
 					arcitecManager.Write(weldMethodDataInfo,weldMethod.ToString());
-					arcitecManager.Write(materialDataInfo,saveWeldMethod[weldMethod-1]);      
-					arcitecManager.Write(wireSizeDataInfo,saveMaterial[weldMethod-1]);      
-					arcitecManager.Write(gasTypDataInfo,saveWireSize[weldMethod-1]);      
+					arcitecManager.Write(materialDataInfo,saveMaterial[weldMethod-1]);      
+					arcitecManager.Write(gasDataInfo,saveGas[weldMethod-1]);      
+					arcitecManager.Write(wireSizeDataInfo,saveWireSize[weldMethod-1]);      
 				}
 				// and the method, material, gas and wire size that were set before the listing
 				arcitecManager.Write(weldMethodDataInfo, original[0]);
 				arcitecManager.Write(materialDataInfo, original[1]);
-				arcitecManager.Write(wireSizeDataInfo, original[2]);
-				arcitecManager.Write(gasTypDataInfo, original[3]);
+				arcitecManager.Write(gasDataInfo, original[2]);
+				arcitecManager.Write(wireSizeDataInfo, original[3]);
 			}
 			catch (Exception ex)
 			{
