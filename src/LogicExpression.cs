@@ -128,7 +128,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             try
             {
                 MatchCollection m = _SymbolMatchRegex.Matches(expression);
-                MatchCollection andMatches = _OperatorMatchRegex.Matches(expression);
+                MatchCollection operatorMatches = _OperatorMatchRegex.Matches(expression);
 
                 if (m.Count == 1)
                 {
@@ -138,7 +138,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 Match theMatch = null;
                 int rightMostPrecedenceLevel = 0;
                 bool firstRun = true;
-                foreach (Match operandMatch in andMatches)
+                foreach (Match operandMatch in operatorMatches)
                 {
                     int leftParenMatches = _PrecedenceLeftMatchRegex.Matches(expression.Substring(0, operandMatch.Index)).Count;
                     // The match may start with the closing parenthesis of the group on its left.
@@ -154,10 +154,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     }
                 }//for each
 
-                string symbolStr1 = expression.Substring(0, theMatch.Index+1);
-                string symbolStr2 = expression.Substring((theMatch.Index-1) + theMatch.Value.Length);
+                string leftExpression = expression.Substring(0, theMatch.Index+1);
+                string rightExpression = expression.Substring((theMatch.Index-1) + theMatch.Value.Length);
 
-                return new LogicData(GetLogicDataOp(theMatch.Value), this.Evaluate(symbolStr1), this.Evaluate(symbolStr2));
+                return new LogicData(GetLogicDataOp(theMatch.Value), this.Evaluate(leftExpression), this.Evaluate(rightExpression));
             }
             catch (Exception e)
             {
