@@ -88,17 +88,17 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             {                
                 // The temp name keeps only the base name, so different files with the same base
                 // name share one temp path.
-                string rcFilePath = "/temp/" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".tmp";
+                string tempFilePath = "/temp/" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".tmp";
 
                 using (Controller rc = new Controller())
                 {
                     using (FileSystem fileSystem = rc.FileSystem)
                     {
-                        fileSystem.GetFile(fileName, rcFilePath);
+                        fileSystem.GetFile(fileName, tempFilePath);
                     }
                 }
 
-                using (XmlTextReader rs = new XmlTextReader(rcFilePath))
+                using (XmlTextReader rs = new XmlTextReader(tempFilePath))
 				{
                     // With no resolver, external DTDs and entities referenced by the file are not
                     // fetched.
@@ -109,7 +109,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     ParseXmlSynergicLines(rs, out synergicLines);
 				}
 
-                File.Delete(rcFilePath);
+                File.Delete(tempFilePath);
                 
                 return true;
             }
@@ -130,12 +130,12 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             {
                 // The XML is built locally first and uploaded only after the writer has been
                 // closed by the using block.
-                string rcFilePath = "/temp/" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".tmp";
+                string tempFilePath = "/temp/" + System.IO.Path.GetFileNameWithoutExtension(fileName) + ".tmp";
 
                 XmlWriterSettings settings = new XmlWriterSettings();
                 settings.Indent = true; // Make the result prettier.                
 
-                using (XmlWriter writer = XmlWriter.Create(rcFilePath, settings))
+                using (XmlWriter writer = XmlWriter.Create(tempFilePath, settings))
                 {
                     writer.WriteStartElement("SynergicLines");
 
@@ -181,10 +181,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     {
                         // If the upload fails, the catch returns false before the local temp file
                         // is deleted.
-                        fileSystem.PutFile(rcFilePath, fileName);
+                        fileSystem.PutFile(tempFilePath, fileName);
                     }
                 }
-                File.Delete(rcFilePath);
+                File.Delete(tempFilePath);
 
                 return true;
             }
@@ -224,8 +224,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                             case "SynergicLineData":
                                 // ReadSubtree confines the nested reader to this one element, so a
                                 // badly formed line cannot consume its siblings.
-                                SynergicLineData lineData = ReadSynergicLineData(reader.ReadSubtree());
-                                synergicLines.Add(lineData);
+                                synergicLines.Add(ReadSynergicLineData(reader.ReadSubtree()));
                                 break;
                         }
                     }
@@ -317,7 +316,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             try
             {
                 // At most 200 decoded bytes are taken from one element.
-                byte[] buffer = new byte[200];
+                byte[] buffer = new byte[ScheduleBinaryContainer.MaxBufferSize];
                 int bytesWritten = reader.ReadElementContentAsBase64(buffer, 0, buffer.Length);
 
                 // The result is trimmed to the number of bytes actually decoded, so a 106-byte
