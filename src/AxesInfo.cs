@@ -86,8 +86,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			System.Drawing.Graphics g = e.Graphics;
 			System.Drawing.Pen blackPen = new System.Drawing.Pen(System.Drawing.Color.Black);
 			System.Drawing.Brush redBrush=new System.Drawing.SolidBrush(System.Drawing.Color.Red);
-			System.Drawing.Brush greenBrush=new System.Drawing.SolidBrush(System.Drawing.Color.Black);
-			System.Drawing.Brush whiteBrush=new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 			System.Drawing.Brush blackBrush=new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 			System.Drawing.Font fontBold = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
 			System.Drawing.Font fontNormal = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10;
@@ -163,8 +161,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			}
 			blackPen.Dispose();
 			redBrush.Dispose();
-			greenBrush.Dispose();
-			whiteBrush.Dispose();
 			blackBrush.Dispose();
 		}
 	}

@@ -226,10 +226,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
             _maskingMenuOptionsListView.Items.Clear();
 
-            List<ViewGroup> menuOptionsAttributes = _applicationSettingsHandler.GetConfig(_arcitecManager.PowerSourceIdentifier, _arcitecManager.ProductCode).ViewGroups;
+            List<ViewGroup> viewGroups = _applicationSettingsHandler.GetConfig(_arcitecManager.PowerSourceIdentifier, _arcitecManager.ProductCode).ViewGroups;
             ListViewItem item;
 
-            foreach (ViewGroup group in menuOptionsAttributes)
+            foreach (ViewGroup group in viewGroups)
             {
                 item = new ListViewItem(ResourceManager.GetString(group.Name));
                 _maskingMenuOptionsListView.Items.Add(item);
