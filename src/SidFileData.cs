@@ -32,14 +32,14 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         /// <summary>
         /// Get version number
         /// </summary>
-        /// <param name="arg1">Version number 1st part </param>
-        /// <param name="arg0">Version number 2nd part </param>
+        /// <param name="firstPart">Version number 1st part </param>
+        /// <param name="secondPart">Version number 2nd part </param>
         /// <returns></returns>
-		public String GetVersion(byte arg1, byte arg0)
+		public String GetVersion(byte firstPart, byte secondPart)
 		{
-            // Only arg0 is used; it is divided by 100 and formatted with two decimals and a point
+            // Only secondPart is used; it is divided by 100 and formatted with two decimals and a point
             // separator, so 106 gives "1.06" and 120 gives "1.20".
-            return (Convert.ToSingle(arg0) / 100F).ToString("f2", _cultureInfo_en_US);
+            return (Convert.ToSingle(secondPart) / 100F).ToString("f2", _cultureInfo_en_US);
 		}
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			}
 
 			// 1.06 or 1.20
-			byte[] version = new byte[2];
+			byte[] version = new byte[ScheduleBinaryContainer.VersionSize];
 			// The version bytes are header bytes 2 and 3; the second one decides the version
 			// string.
 			Array.Copy(sidFileData, HeaderSize - 2, version, 0, version.Length);
@@ -104,15 +104,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					int scheduleNumber = sidFileData[sidFileDataIndex++];
 
 					// Copy data to language buffer
-					byte[] data = new byte[dataSize + 2];
+					byte[] data = new byte[dataSize + ScheduleBinaryContainer.VersionSize];
 
 					// Insert Robot information version number.
-					Array.Copy(version, 0,data, 0, 2);
+					Array.Copy(version, 0,data, ScheduleBinaryContainer.VersionIndex, ScheduleBinaryContainer.VersionSize);
 
 					// When the data ends before a block is complete, Array.Copy throws. The catch
 					// below reports that as SidDataCorruptException, so no partial buffers are
 					// returned.
-					Array.Copy(sidFileData, sidFileDataIndex, data, 2, dataSize);	
+					Array.Copy(sidFileData, sidFileDataIndex, data, ScheduleBinaryContainer.DataIndex, dataSize);	
                     currentScheduleBuffer = new ScheduleBinaryContainer(scheduleNumber, data);
 
 					sidFileDataIndex += dataSize;
@@ -146,10 +146,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				throw new SidDataCorruptException();
 			}
 
-			byte[] bSyin = new byte[2];
-			Array.Copy(scheduleDatas[0].BinaryData, 0, bSyin, 0, 2);
+			byte[] versionBytes = new byte[ScheduleBinaryContainer.VersionSize];
+			Array.Copy(scheduleDatas[0].BinaryData, ScheduleBinaryContainer.VersionIndex, versionBytes, 0, ScheduleBinaryContainer.VersionSize);
 			
-            string version  = GetVersion(bSyin[0], bSyin[1]);
+            string version  = GetVersion(versionBytes[0], versionBytes[1]);
 			// Per-block overhead is the schedule-number byte, plus a size byte for every version
 			// other than 1.06.
 			int memoryAlloc = version == SidVersionText106 ? 1 : 2;
@@ -161,7 +161,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				// Each buffer adds its data length without the 2 version bytes, plus the overhead.
 				// Two 1.20 buffers of 106 bytes give 4 + 2 × (104 + 2) = 216 bytes. The foreach
 				// cast means every element must be a ScheduleBinaryContainer.
-				fileSize += scheduleBuffer.BinaryData.Length - 2;
+				fileSize += scheduleBuffer.BinaryData.Length - ScheduleBinaryContainer.VersionSize;
 				fileSize += memoryAlloc;
 			}
 
@@ -181,7 +181,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			lengthOfFile.CopyTo(byteArray, 0);
 
 			// insert version number
-			Array.Copy(scheduleDatas[0].BinaryData, 0, byteArray, 2, 2);
+			Array.Copy(scheduleDatas[0].BinaryData, ScheduleBinaryContainer.VersionIndex, byteArray, 2, ScheduleBinaryContainer.VersionSize);
 
 			// insert data from scheduleBuffer
 			int dataIndex = HeaderSize;
@@ -189,7 +189,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			// buffers are not checked and not written.
 			for (int i = 0; i < scheduleDatas.Length; i++)
 			{
-				int dataSize = scheduleDatas[i].BinaryData.Length - 2;
+				int dataSize = scheduleDatas[i].BinaryData.Length - ScheduleBinaryContainer.VersionSize;
 				
 				if (memoryAlloc == 2)
 				{
@@ -200,7 +200,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
 				byteArray[dataIndex++] = (byte)scheduleDatas[i].Number;
 
-				Array.Copy(scheduleDatas[i].BinaryData, 2, byteArray, dataIndex, dataSize);	
+				Array.Copy(scheduleDatas[i].BinaryData, ScheduleBinaryContainer.DataIndex, byteArray, dataIndex, dataSize);	
 				dataIndex += dataSize;
 			}
 

@@ -221,7 +221,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources
 
     public interface ISidFileData
     {
-        string GetVersion(byte arg1, byte arg0);
+        string GetVersion(byte firstPart, byte secondPart);
         IScheduleBinaryContainer[] GetScheduleData(byte[] sidFileData);
         byte[] CreateSidFileData(IScheduleBinaryContainer[] scheduleDatas);
     }
