@@ -127,10 +127,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         /// </summary>
         public bool GetUnitResourceId(string unit, out string resourceId)
         {
-            // Matching is exact and case-sensitive despite the variable name, so "v" does not
-            // match "V".
-            string unitUp = unit;
-            switch (unitUp)
+            // Matching is exact and case-sensitive, so "v" does not match "V".
+            switch (unit)
             {
                 case "m/min":
                     resourceId = string.Format("ARCITEC_TXT_UNIT_{0}", "M_PER_MIN");

@@ -133,8 +133,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 string paramUnit;
                 helper.GetUnitResourceId(r.Unit, out paramUnit);
                 
-                string paramValueId;
-                string paramValueIdEx;
                 string paramValue;
                 string paramValueInfo;
 
@@ -143,10 +141,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     // A discrete value must be integer text, because Int32.Parse throws
                     // FormatException otherwise. An empty culture is passed, so the US_ variant of
                     // the id is never produced here.
-                    helper.GetValueResourceId(r.AttributeId, Int32.Parse(r.Value), "", r.ValueResourceIdPrefix, out paramValueId, out paramValueIdEx);
-
-                    paramValue = paramValueId;
-                    paramValueInfo = paramValueIdEx;
+                    helper.GetValueResourceId(r.AttributeId, Int32.Parse(r.Value), "", r.ValueResourceIdPrefix, out paramValue, out paramValueInfo);
                 }
                 else
                 {
@@ -155,13 +150,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     paramValueInfo = "";
                 }
 
-                string paramName = paramId;
-                string paramUnitName  = paramUnit;
-                string paramValueName = paramValue;
-                string paramValueInfoName = paramValueInfo;
                 // The false return of GetUnitResourceId is ignored, so an unknown unit is stored
                 // as its raw text in Unit.
-                componentList.Add(new SidComponent(r.AttributeId, r.ValueResourceIdPrefix, paramName, paramValueName, paramUnitName, paramValueInfoName, instance, r.Unit, r.Value));
+                componentList.Add(new SidComponent(r.AttributeId, r.ValueResourceIdPrefix, paramId, paramValue, paramUnit, paramValueInfo, instance, r.Unit, r.Value));
             }
             return componentList;
         }
