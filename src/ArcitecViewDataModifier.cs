@@ -759,10 +759,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             Graphics setupDownGraphics = Graphics.FromImage(setupDownImage);
 
             // Setting up fonts.
-            Font font0 = TpsFont.Font11;
-            Font font1 = TpsFont.Font11;
-            Font font2 = TpsFont.Font11;
-            Font font3 = TpsFont.Font11;
+            Font methodFont = TpsFont.Font11;
+            Font materialFont = TpsFont.Font11;
+            Font gasFont = TpsFont.Font11;
+            Font wireFont = TpsFont.Font11;
             SolidBrush brush = new SolidBrush(Color.Black);
 
             // setting up text for image
@@ -791,7 +791,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             int y = 4;
             int measureX = 120;
             int measureY = 20;
-            SizeF textSizeMethod = setupUpGraphics.MeasureString(methodText, font0);
+            SizeF textSizeMethod = setupUpGraphics.MeasureString(methodText, methodFont);
 
             if (textSizeMethod.Width <= 120)
             {
@@ -802,8 +802,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             else
             {
-                font0 = TpsFont.Font9;
-                textSizeMethod = setupUpGraphics.MeasureString(methodText, font0);
+                methodFont = TpsFont.Font9;
+                textSizeMethod = setupUpGraphics.MeasureString(methodText, methodFont);
                 x = 60 - (int)textSizeMethod.Width / 2;
                 y = 7;
                 measureX = (int)textSizeMethod.Width;
@@ -811,7 +811,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 if (textSizeMethod.Width > 120)
                 {
                     //Two rows
-                    font0 = TpsFont.Font9;
+                    methodFont = TpsFont.Font9;
                     x = 4;
                     y = 4;
                     measureX = 112;
@@ -822,7 +822,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             int defaultPosition = 120;
             int y_space = 37;
             int logoToTextSpace = 22;
-            int position_x_offset = 3;
+            int pressedOffset = 3;
 
             // Setting up the tranparency color
             ImageAttributes imageAttributes = new ImageAttributes();
@@ -841,34 +841,34 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
             setupUpGraphics.DrawString(
                 methodText,
-                font0,
+                methodFont,
                 brush,
                 new RectangleF(x, y, measureX, measureY));
 
             setupUpGraphics.DrawString(
                 materialText,
-                font1,
+                materialFont,
                 brush,
                 defaultPosition,
                 y);
 
             setupUpGraphics.DrawString(
                 gasText,
-                font2,
+                gasFont,
                 brush,
                 defaultPosition,
                 y + logoToTextSpace);
 
             setupUpGraphics.DrawString(
                 wireText,
-                font3,
+                wireFont,
                 brush,
                 defaultPosition,
                 y + logoToTextSpace * 2);
 
             setupDownGraphics.DrawImage(
                 logoToUse,
-                new Rectangle(imageXcoordToUse + position_x_offset, y_space + position_x_offset, logoToUse.Width, logoToUse.Height),
+                new Rectangle(imageXcoordToUse + pressedOffset, y_space + pressedOffset, logoToUse.Width, logoToUse.Height),
                 0,
                 0,
                 logoToUse.Width,
@@ -879,30 +879,30 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             // Drawing stuff
             setupDownGraphics.DrawString(
                 methodText,
-                font0,
+                methodFont,
                 brush,
-                new RectangleF(x + position_x_offset, y + position_x_offset, measureX, measureY));
+                new RectangleF(x + pressedOffset, y + pressedOffset, measureX, measureY));
 
             setupDownGraphics.DrawString(
                 materialText,
-                font1,
+                materialFont,
                 brush,
-                defaultPosition + position_x_offset,
-                y + position_x_offset);
+                defaultPosition + pressedOffset,
+                y + pressedOffset);
 
             setupDownGraphics.DrawString(
                 gasText,
-                font2,
+                gasFont,
                 brush,
-                defaultPosition + position_x_offset,
-                y + logoToTextSpace + position_x_offset);
+                defaultPosition + pressedOffset,
+                y + logoToTextSpace + pressedOffset);
 
             setupDownGraphics.DrawString(
                 wireText,
-                font3,
+                wireFont,
                 brush,
-                defaultPosition + position_x_offset,
-                y + logoToTextSpace * 2 + position_x_offset);
+                defaultPosition + pressedOffset,
+                y + logoToTextSpace * 2 + pressedOffset);
 
             // Swap the images
             Image oldUp = _setupPicButtonEx.UpImage;
@@ -1422,9 +1422,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 foreach (ViewGroup viewGroup in viewGroups)
                 {
                     // Try to find translated name.
-                    string rome = ResourceManager.GetString(viewGroup.Name);
+                    string viewName = ResourceManager.GetString(viewGroup.Name);
 
-                    MenuItem item = new MenuItem(rome);
+                    MenuItem item = new MenuItem(viewName);
                     item.Click += ViewMenuItem_MenuItemPressed;
                     _viewMenuItem.MenuItems.Add(item);
                 }
@@ -1555,15 +1555,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             {
                 // Check the settings
 
-                bool ignore;
+                bool settingValue;
 
                 ArcitecSettings settings = new ArcitecSettings(
                 this._applicationSettingsHandler.GetConfig(
                 _arcitecManager.PowerSourceIdentifier,
                 _arcitecManager.ProductCode).Settings);
 
-                bool isHotstartEnabled = settings.Find("Hotstart").GetValue(out ignore) ? ignore : false;
-                bool isCreepstartEnabled = settings.Find("Creepstart").GetValue(out ignore) ? ignore : false;
+                bool isHotstartEnabled = settings.Find("Hotstart").GetValue(out settingValue) ? settingValue : false;
+                bool isCreepstartEnabled = settings.Find("Creepstart").GetValue(out settingValue) ? settingValue : false;
 
                 if (!isCreepstartEnabled)
                 {
@@ -2043,8 +2043,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         /// <param name="e">The event arguments.</param>
         private void ViewMenuItem_MenuItemPressed(object sender, EventArgs e)
         {
-            MenuItem temp = (MenuItem)sender;
-            _selectedView = _viewMenuItem.MenuItems.IndexOf(temp);
+            _selectedView = _viewMenuItem.MenuItems.IndexOf((MenuItem)sender);
 
             UpdateViewMenuCaption();
             FillListFromRules();
