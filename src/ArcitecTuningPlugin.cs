@@ -147,8 +147,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			{
 				//init active system and mechunit
 
-				string wsStr = m_activeWeldSystem.Value.ToString();
-				weldsystem = Int32.Parse(wsStr);
+				weldsystem = Int32.Parse(m_activeWeldSystem.Value.ToString());
 
 				string taskStr = m_activeWeldTask.Value.ToString();
 				taskStr = taskStr.Replace("\"", String.Empty);
@@ -238,9 +237,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
 				if (tuningPossible)
 				{
-					ArcitecDataInfoList dataInfo = m_arcitecManager.RestoreSchedule(m_weldSchedule);
-
-					if (dataInfo.Count == 0)
+					if (m_arcitecManager.RestoreSchedule(m_weldSchedule).Count == 0)
 					{
 						//zero variables to tune
 						tuningPossible = false;
@@ -262,8 +259,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				//for all _tuningVars get the settings from the hashtable and fill this variable with the current value, resource name and unit
 				for (int i = 0; i < m_tuningVars.Length; i++)
 				{
-					ArcitecDataInfo mode = ((TuningBundle)m_tuningBundleHash[m_tuningVars[i].Name]).DataInfo;
-					string strValue = m_arcitecManager.Read(mode);
+					ArcitecDataInfo dataInfo = ((TuningBundle)m_tuningBundleHash[m_tuningVars[i].Name]).DataInfo;
+					string strValue = m_arcitecManager.Read(dataInfo);
 
 					double currValue = 0;
 					if (strValue != "")
@@ -276,8 +273,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					ArcitecResourceHelper resHelper = new ArcitecResourceHelper();
 					String param;
 					String unit;
-					resHelper.GetParamResourceId(mode.Key, out param);
-					resHelper.GetUnitResourceId(mode.UnitSymbol, out unit);
+					resHelper.GetParamResourceId(dataInfo.Key, out param);
+					resHelper.GetUnitResourceId(dataInfo.UnitSymbol, out unit);
 
 					m_tuningVars[i].NameToDisplay = m_tpsResMan.GetString(param);
 					if(unit != "-")
@@ -376,8 +373,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					return;
 				}
 
-				ArcitecDataInfo mode = ((TuningBundle)m_tuningBundleHash[variable.Name]).DataInfo;
-				DataLimit lim = m_arcitecManager.GetLimit(mode);
+				ArcitecDataInfo dataInfo = ((TuningBundle)m_tuningBundleHash[variable.Name]).DataInfo;
+				DataLimit lim = m_arcitecManager.GetLimit(dataInfo);
 
 				// valid value
 				float act = (float)variable.Value;
@@ -391,7 +388,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				}
 						
 				// write value to power source via comm unit
-				m_arcitecManager.Write(mode, act.ToString());
+				m_arcitecManager.Write(dataInfo, act.ToString());
 
 				//save the new value in the power source schedule
 				if (m_weldSchedule != 0)
@@ -520,17 +517,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 					ArcitecDataInfo dataInfo = (ArcitecDataInfo)dataInfoFound[i];
 
 					m_tuningVars[i] = new TuningVariable();
-					String mode = dataInfo.Key;
-					m_tuningVars[i].Name = mode;
+					String key = dataInfo.Key;
+					m_tuningVars[i].Name = key;
 					m_tuningVars[i].NameToDisplay = "";
 					m_tuningVars[i].Unit = "";
 					m_tuningVars[i].Increment = Math.Round(dataInfo.Resolution, 2);
 					m_tuningVars[i].Domain = TuningDomain.WeldData;
 					m_tuningVars[i].AvailableOffLine = true;
 					m_tuningVars[i].UsingOriginalValue = true;
-					TuningBundle bundle = new TuningBundle(m_tuningVars[i], dataInfo);
-
-					m_tuningBundleHash.Add(mode, bundle);
+					m_tuningBundleHash.Add(key, new TuningBundle(m_tuningVars[i], dataInfo));
 				}
 				catch (Exception)
 				{
