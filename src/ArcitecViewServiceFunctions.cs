@@ -426,14 +426,14 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
 		private void UpdateWindowCaption()
 		{
-			string textId;
+			string captionFormat;
 
 			if (this._numPad.Parent != null)
-				textId = ResourceManager.GetString("ARCITEC_TXT_CAPTION_CHANGE_ADDRESS");
+				captionFormat = ResourceManager.GetString("ARCITEC_TXT_CAPTION_CHANGE_ADDRESS");
 			else
-				textId = ResourceManager.GetString("ARCITEC_TXT_CAPTION_SERVICE");
+				captionFormat = ResourceManager.GetString("ARCITEC_TXT_CAPTION_SERVICE");
 
-			this.Text = string.Format(textId, this.Parent.Text);
+			this.Text = string.Format(captionFormat, this.Parent.Text);
 		}
 
 		private void GeneralResetButton_Click(object sender, System.EventArgs e)
@@ -464,9 +464,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			{
 				if (me.DialogResult == System.Windows.Forms.DialogResult.Yes)
 				{
-					string newAddress = _numPad.Target.Text;
-					byte daddress = Byte.Parse(newAddress);
-					_arcitecManager.SetAddress(daddress);
+					_arcitecManager.SetAddress(Byte.Parse(_numPad.Target.Text));
 					UpdateArcitecInfo(_process.ActiveWeldSystem.Definition);
 				}
 			}
