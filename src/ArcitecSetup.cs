@@ -81,9 +81,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         {
             try
             {
-                string assemblyPath = FileSystemHelper.GetAssemblyDirectory(Assembly.GetExecutingAssembly());
-                string filepath = assemblyPath+"\\ArcitecData.xml";
-                using (XmlTextReader reader = new XmlTextReader(filepath))
+                using (XmlTextReader reader = new XmlTextReader(FileSystemHelper.GetAssemblyDirectory(Assembly.GetExecutingAssembly())+"\\ArcitecData.xml"))
                 {
                     if (reader != null)
                     {
@@ -132,22 +130,18 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                             switch (reader.Name)
                             {
                                 case "SidAttribute":
-                                    SidAttribute attribute = ReadSidAttribute(reader);
-                                    attributes.Add(attribute);
+                                    attributes.Add(ReadSidAttribute(reader));
                                     break;
                                 case "AttributeRuleItem":
-                                    AttributeRuleSymbol symbol = ReadAttributeRuleSymbol(reader);
-                                    symbols.Add(symbol);
+                                    symbols.Add(ReadAttributeRuleSymbol(reader));
                                     break;
                                 case "AttributeRule":
-                                    AttributeRule rule = ReadAttributeRule(reader);
-                                    rules.Add(rule);
+                                    rules.Add(ReadAttributeRule(reader));
                                     break;
                             }
                         }
                     }
-                    SidDataParser parser = new SidDataParser(version, byteOrder, instanceSize, attributes, rules, symbols);
-                    _SidDataParsers.Add(parser);
+                    _SidDataParsers.Add(new SidDataParser(version, byteOrder, instanceSize, attributes, rules, symbols));
                 }
                 }
             catch (Exception e)
@@ -263,16 +257,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                             switch (reader.Name)
                             {
                                 case "PsAttribute":
-                                    PsAttribute attribute = ReadPsAttribute(reader);
-                                    attributes.Add(attribute);
+                                    attributes.Add(ReadPsAttribute(reader));
                                     break;
                                 case "AttributeRuleItem":
-                                    AttributeRuleSymbol symbol = ReadAttributeRuleSymbol(reader);
-                                    attributeRuleSymbols.Add(symbol);
+                                    attributeRuleSymbols.Add(ReadAttributeRuleSymbol(reader));
                                     break;
                                 case "AttributeRule":
-                                    AttributeRule rule = ReadAttributeRule(reader);
-                                    attributeRules.Add(rule);
+                                    attributeRules.Add(ReadAttributeRule(reader));
                                     break;
                             }
                         }
@@ -442,11 +433,11 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         {
             try
             {
-                AttributeRuleSymbol ruleSymbols = new AttributeRuleSymbol();
-                ruleSymbols.Name = reader.GetAttribute("name");
-                ruleSymbols.Key = reader.GetAttribute("key");
-                ruleSymbols.Value = reader.GetAttribute("value");
-                return ruleSymbols;
+                AttributeRuleSymbol ruleSymbol = new AttributeRuleSymbol();
+                ruleSymbol.Name = reader.GetAttribute("name");
+                ruleSymbol.Key = reader.GetAttribute("key");
+                ruleSymbol.Value = reader.GetAttribute("value");
+                return ruleSymbol;
             }
             catch (Exception e)
             {
@@ -481,9 +472,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     throw new ApplicationException(string.Format("GetSignal:Attribute signal type:{0} is not a valid type", signalString));
             }
         }
-        private TypeCode GetTypeCode(string signalString)
+        private TypeCode GetTypeCode(string typeString)
         {
-            switch (signalString.Trim().ToLower())
+            switch (typeString.Trim().ToLower())
             {
                 case "byte":
                     return TypeCode.Byte;
@@ -492,7 +483,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 case "int":
                     return TypeCode.Int16;
                 default:
-                    throw new ApplicationException(string.Format("Attribute signal type:{0} is not a valid type", signalString));
+                    throw new ApplicationException(string.Format("Attribute signal type:{0} is not a valid type", typeString));
             }
         }
         private bool GetBoolean(string boolString)
