@@ -338,38 +338,38 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 
 							for (int i = 0; i < parameterItems.Items.Count; i++)
 							{
-								ISidComponent item2 = parameterItems.Items[i];
+								ISidComponent component = parameterItems.Items[i];
 
 								// If US Unit - set to US.
-								if (locValue != "" && item2.Value != item2.NativeValue)
+								if (locValue != "" && component.Value != component.NativeValue)
 								{
 									// This ID is a mill/imperial value. Set US.
 									string StrValue;
 									string StrInformation;
-									arcitecResourceHelper.GetValueResourceId(item2.AttributeId, Int32.Parse(item2.NativeValue), locValue, item2.ValueResourcePrefix, out StrValue, out StrInformation);
+									arcitecResourceHelper.GetValueResourceId(component.AttributeId, Int32.Parse(component.NativeValue), locValue, component.ValueResourcePrefix, out StrValue, out StrInformation);
 
-									item2.Value = StrValue;
-									item2.Information = StrInformation;
+									component.Value = StrValue;
+									component.Information = StrInformation;
 								}
 
 								// Get the unit string in the right language.
 								string strUnit;
-								arcitecResourceHelper.GetUnitResourceId(ch.GetConvertedUnit(item2.NativeUnitSymbol, locTranslation), out strUnit);
-								item2.Unit = strUnit;
+								arcitecResourceHelper.GetUnitResourceId(ch.GetConvertedUnit(component.NativeUnitSymbol, locTranslation), out strUnit);
+								component.Unit = strUnit;
 
 								// Replace all resource sentences with the language strings.
-								item2.Name = ResourceManager.GetString(item2.Name);
-								item2.Value = item2.Value == item2.NativeValue ? item2.Value : ResourceManager.GetString(item2.Value);
-								item2.Unit = item2.Unit.Trim(new char[] { '-' }) == "" ? item2.Unit : ResourceManager.GetString(item2.Unit);
-								item2.Information = item2.Information == "" ? "" : ResourceManager.GetString(item2.Information);
+								component.Name = ResourceManager.GetString(component.Name);
+								component.Value = component.Value == component.NativeValue ? component.Value : ResourceManager.GetString(component.Value);
+								component.Unit = component.Unit.Trim(new char[] { '-' }) == "" ? component.Unit : ResourceManager.GetString(component.Unit);
+								component.Information = component.Information == "" ? "" : ResourceManager.GetString(component.Information);
 
 								// A continuous value in the weld system's units, as its unit.
-								string convertedUnit = ch.GetConvertedUnit(item2.NativeUnitSymbol, locTranslation);
-								if (item2.Value == item2.NativeValue && convertedUnit != item2.NativeUnitSymbol)
+								string convertedUnit = ch.GetConvertedUnit(component.NativeUnitSymbol, locTranslation);
+								if (component.Value == component.NativeValue && convertedUnit != component.NativeUnitSymbol)
 								{
-									item2.Value = ch.Convert(float.Parse(item2.NativeValue, System.Globalization.CultureInfo.InvariantCulture), item2.NativeUnitSymbol, locTranslation, out convertedUnit).ToString(System.Globalization.CultureInfo.InvariantCulture);
+									component.Value = ch.Convert(float.Parse(component.NativeValue, System.Globalization.CultureInfo.InvariantCulture), component.NativeUnitSymbol, locTranslation, out convertedUnit).ToString(System.Globalization.CultureInfo.InvariantCulture);
 								}
-								parameterItems.Items[i] = item2;
+								parameterItems.Items[i] = component;
 							}
 
 							// Add schedule to storage.
