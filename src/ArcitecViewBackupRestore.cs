@@ -410,8 +410,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             // ... and execute backup
             try
             {
-                string fullFileName = _fileSaveView.FileName;
-                ArcitecSidFileAccess.BackupSidFile(fullFileName, scheduleBuffers);
+                ArcitecSidFileAccess.BackupSidFile(_fileSaveView.FileName, scheduleBuffers);
             }
             catch (SidDataCorruptException ex)
             {

@@ -102,7 +102,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             ActionItem.Text = ResourceManager.GetString("ARCITEC_TXT_MENU_BTN_CLOSE");
             _numPad.Closing += new CancelEventHandler(numPad_Closing);
             _schedulesListView.SuspendLayout();
-            _schedulesListView.Bounds = new System.Drawing.Rectangle(-1, -1, 642, 324);
+            _schedulesListView.Bounds = new System.Drawing.Rectangle(-1, -1, schedulesList_OriginalWidth, 324);
             _schedulesListView.SelectionEnabledOverScrollbuttons = true;
             _schedulesListView.ShowSelection = true;
             _schedulesListView.Scrollable = false;
@@ -419,8 +419,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         {
             if (e.NewStatus == ExecutionStatus.Stopped)
             {
-                EventHandler onStopHandler = new EventHandler(RapidExecutionStopped);
-                Invoke(onStopHandler, new object[] { this, new EventArgs() });
+                Invoke(new EventHandler(RapidExecutionStopped), new object[] { this, new EventArgs() });
             }
         }
 
@@ -457,14 +456,14 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                     return;
                 }
 
-                var schedNumAfterDel = _schedulesListView.SelectedIndex;
+                var selectedIndexAfterDelete = _schedulesListView.SelectedIndex;
                 UpdateAvailableSchedules();
 
                 _schedulesListView.SelectedIndex = -1;
-                if (schedNumAfterDel < _schedulesListView.Items.Count)
-                    _schedulesListView.SelectedIndex = schedNumAfterDel;
-                else if ((schedNumAfterDel = schedNumAfterDel - 1) >= 0)
-                    _schedulesListView.SelectedIndex = schedNumAfterDel;
+                if (selectedIndexAfterDelete < _schedulesListView.Items.Count)
+                    _schedulesListView.SelectedIndex = selectedIndexAfterDelete;
+                else if ((selectedIndexAfterDelete = selectedIndexAfterDelete - 1) >= 0)
+                    _schedulesListView.SelectedIndex = selectedIndexAfterDelete;
                 else
                     _schedulesListView.SelectedIndex = -1; // the list is empty
 
@@ -528,9 +527,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                         return;
                     }
                 }
-                catch (Exception e1)
+                catch (Exception e)
                 {
-                    DRAVEVIO.Robotics.Tps.Resources.ExceptionHandler.TraceHandledSystemExceptions(this, "ArcitecViewSchedMan::numPad_Closing", e1, " #1");
+                    DRAVEVIO.Robotics.Tps.Resources.ExceptionHandler.TraceHandledSystemExceptions(this, "ArcitecViewSchedMan::numPad_Closing", e, " #1");
                     _numPad.Target.SelectAll();
                     _numPad.Target.Focus();
                     GTPUMessageBox.Show(
@@ -557,7 +556,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                         _arcitecManager.RestoreSchedule(SelectedScheduleNumber);
                     }
 
-                    var scheduleLockVariable = _arcitecManager.GetDataInfo(1000);
+                    var scheduleLockVariable = _arcitecManager.GetDataInfo((int)ArcitecDataComponents.AttributeId.Mode);
 
                     var currentScheduleModeIsLocked = (_arcitecManager.Read(scheduleLockVariable) == "1");
                     // a check of effected schedule numbers are needed for the 'duplicate' case
