@@ -256,7 +256,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           // turns it into 1-based bit positions. An attribute counts as defined only when its
           // AttributeId is one of those positions.
           List<int> bitPositionNumbers = GetBitPositionNumbers(_arcitecAccess.GetData(0x0E,
-            DeviceNetAccess.CreateStringPath(0x67, (byte) _instance, 255), 6));
+            DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldDataLimitObject, (byte) _instance, (byte) ArcitecAccess.OperatingWeldDataObject_WeldDataLimitObject.ParameterBitMask), 6));
           // These two lists are filled in step, so index n in one pairs with index n in the other
           // below.
           List<int> definedAttributes = new List<int>();
@@ -278,8 +278,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           foreach (AttributeRuleSymbol symbol in _powerSourceInfo.AttributeRuleSymbols)
           {
             ArcitecDataBundle bundle = _values[GetAttributeHashKey(symbol.Key, _instance)];
-            string value = bundle.Value;
-            ruleValues.Add(symbol.Name, value == symbol.Value);
+            ruleValues.Add(symbol.Name, bundle.Value == symbol.Value);
           }
           for (int n = 0; n < definedAttributes.Count; n++)
           {
@@ -371,7 +370,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         }
         // Reads a single byte and casts it to MeasurementSystem without a range check.
         return (MeasurementSystem) _arcitecAccess.GetUSInt(0x0E,
-          DeviceNetAccess.CreateStringPath(0x64, 0x01, 0x02));
+          DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldUnitObject, 0x01, 0x02));
       }
       set
       {
@@ -383,7 +382,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // The setter writes with service 0x10, while the getter reads with 0x0E; both use the same
         // path.
         _arcitecAccess.SetUSInt(0x10,
-          DeviceNetAccess.CreateStringPath(0x64, 0x01, 0x02), (byte) value);
+          DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldUnitObject, 0x01, 0x02), (byte) value);
       }
     }
 
@@ -439,11 +438,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         {
           // The property read here is VendorId, and only the exact string "4699" passes the check
           // below.
-          string productName =
+          string vendorId =
             db.ReadProperty(ConfigurationDatabaseHelper.EioTypeName.DeviceTypes,
               ioUnitName, "VendorId");
-
-          string vendorId = productName;
 
           if (vendorId != "4699")
           {
@@ -461,8 +458,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         }
         // The unit name must be set before InitPowerSource, because identification goes through
         // _arcitecAccess.
-        string unitName = "/FCI1:/" + ioUnitName;
-        _arcitecAccess.UnitName = unitName;
+        _arcitecAccess.UnitName = "/FCI1:/" + ioUnitName;
         using (IOSystemHelper ioh = new IOSystemHelper())
         {
           // A unit that is configured but not running returns NotConfigured before any device
@@ -663,7 +659,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // Instance separation comes from the cached value of attribute 1000, not from the device,
         // and only the exact text "1" gives 2. If attribute 1000 is not configured, GetDataInfo
         // returns null, Read returns "" and the count is 1.
-        return Read(GetDataInfo(1000)) == "1" ? MaxInstances : 1;
+        return Read(GetDataInfo((int) ArcitecDataComponents.AttributeId.Mode)) == "1" ? MaxInstances : 1;
       }
       catch (Exception e)
       {
@@ -730,13 +726,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // Ids above 0x100 do not fit the byte attribute of a path, so they are mapped one by one;
         // only 1000 is known, read from class 0x66 instance 0 attribute 2, and any other id
         // throws.
-        if (dataInfo.AttributeId > 0x100)
+        if (dataInfo.AttributeId > ArcitecDataComponents.MaxNumberofPhysicalAttributes)
         {
           // Virtual parameters
           switch (dataInfo.AttributeId)
           {
-            case 1000:
-              value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x66, 0x00, 0x02));
+            case (int) ArcitecDataComponents.AttributeId.Mode:
+              value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, 0x00, (byte) ArcitecAccess.OperatingWeldDataObject_WeldDataLimitObject_class.Process));
               break;
             default:
               throw new ApplicationException(String.Format(
@@ -747,20 +743,18 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         {
           // A singleton is read from its SingletonIndex instance when separation is on, matching
           // the cache key rule in Read.
-          byte attributeId = (byte) dataInfo.AttributeId;
-          value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x66, (byte) dataInfo.SingletonIndex, attributeId));
+          value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, (byte) dataInfo.SingletonIndex, (byte) dataInfo.AttributeId));
         }
         else
         {
-          byte attributeId = (byte) dataInfo.AttributeId;
-          value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x66, (byte) _instance, attributeId));
+          value = ReadRaw(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, (byte) _instance, (byte) dataInfo.AttributeId));
         }
         // A resolution of 0 returns the raw device number as it is. Otherwise the raw number is
         // multiplied by the resolution and formatted with ValueFormat: raw "125" with resolution
         // 0.1 and format "0.0" gives "12.5".
         if (resolution != 0)
         {
-          value = ((float) (float.Parse(value)*resolution)).ToString(dataInfo.ValueFormat);
+          value = (float.Parse(value)*resolution).ToString(dataInfo.ValueFormat);
         }
         return value;
       }
@@ -809,11 +803,11 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           _instance = 1;
           return ParseAndUpdateModifiedParameters(receivedData, true);
         }
-        // 0x03E8 is 1000, the attribute that GetInstanceCount reads, so this is the same
+        // The mode is the attribute that GetInstanceCount reads, so this is the same
         // instance-separation test written out in full.
-        if (dataInfo.IsSingleton && Read(GetDataInfo(0x03E8)) == "1")
+        if (dataInfo.IsSingleton && Read(GetDataInfo((int) ArcitecDataComponents.AttributeId.Mode)) == "1")
         {
-          WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath(0x66,
+          WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject,
             (byte) dataInfo.SingletonIndex,
             (byte) dataInfo.AttributeId), sendValue, out receivedData);
           // The reply belongs to the SingletonIndex instance, where Read looks for the value, so
@@ -833,7 +827,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         {
           // The reply buffer lists the attributes the device changed in response, and the cache
           // for the active instance is updated from it.
-          WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath(0x66, (byte) _instance,
+          WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, (byte) _instance,
             (byte) dataInfo.AttributeId), sendValue, out receivedData);
           return ParseAndUpdateModifiedParameters(receivedData, false);
         }
@@ -859,15 +853,15 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // list of allowed values.
         bool continous = dataInfo.SignalType == Signal.Continous;
         // The virtual threshold here is >= 0x100.
-        if (dataInfo.AttributeId >= 0x100)
+        if (dataInfo.AttributeId >= ArcitecDataComponents.MaxNumberofPhysicalAttributes)
         {
           // Virtual parameters
           switch (dataInfo.AttributeId)
           {
-            case 1000:
+            case (int) ArcitecDataComponents.AttributeId.Mode:
               // The limit for attribute 1000 is always read as a bit list from class 0x67 instance
               // 0 attribute 2, whatever its SignalType.
-              return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x67, 0x00, 0x02), false, dataInfo.Resolution);
+              return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldDataLimitObject, 0x00, (byte) ArcitecAccess.OperatingWeldDataObject_WeldDataLimitObject_class.Process), false, dataInfo.Resolution);
             default:
               throw new ApplicationException(String.Format(
                 "Attribute {0} does not exist", dataInfo.AttributeId));
@@ -875,13 +869,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         }
         // Singletons take their limits from their SingletonIndex instance when separation is on,
         // the same rule Write follows.
-        if (dataInfo.IsSingleton && Read(GetDataInfo(0x03E8)) == "1")
+        if (dataInfo.IsSingleton && Read(GetDataInfo((int) ArcitecDataComponents.AttributeId.Mode)) == "1")
         {
-          return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x67,
+          return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldDataLimitObject,
             (byte) dataInfo.SingletonIndex,
             (byte) dataInfo.AttributeId), continous, dataInfo.Resolution);
         }
-        return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath(0x67,
+        return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldDataLimitObject,
           (byte) _instance, (byte) dataInfo.AttributeId), continous, dataInfo.Resolution);
       }
       catch (Exception e)
@@ -905,12 +899,12 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // it also reads a second 13-byte bitmap from 0xFE, and both are decoded into 1-based
         // positions in ascending order.
         List<int> availableSchedules = GetBitPositionNumbers(_arcitecAccess.GetData(0x0E,
-          DeviceNetAccess.CreateStringPath(0x65, 0x00, 0xFF), 13));
+          DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldScheduleMemoryObject_class, 0x00, (byte) ArcitecAccess.WeldScheduleMemoryObject_class.WeldDataMemoryMap), 13));
         List<int> modeDependentSchedules = null;
         if (_powerSourceSetup.MaxModes > 1)
         {
           modeDependentSchedules = GetBitPositionNumbers(_arcitecAccess.GetData(0x0E,
-            DeviceNetAccess.CreateStringPath(0x65, 0x00, 0xFE), 13));
+            DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldScheduleMemoryObject_class, 0x00, (byte) ArcitecAccess.WeldScheduleMemoryObject_class.RecallWeldDataMemoryMap), 13));
         }
         for (int n = 0;
              n < availableSchedules.Count;
@@ -955,7 +949,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       {
         // Passes -1 as the expected length, with service 0x01 and attribute 0; the whole reply
         // becomes the schedule data.
-        data = _arcitecAccess.GetData(0x01, DeviceNetAccess.CreateStringPath(0x65, (byte) number, 0x00), -1);
+        data = _arcitecAccess.GetData(0x01, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldScheduleMemoryObject_class, (byte) number, 0x00), -1);
       }
       catch (Exception e)
       {
@@ -974,7 +968,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       try
       {
         // Sent with service 0x02 to the same path GetScheduleData reads.
-        _arcitecAccess.SetData(0x02, DeviceNetAccess.CreateStringPath(0x65, (byte) number, 0x00), data);
+        _arcitecAccess.SetData(0x02, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldScheduleMemoryObject_class, (byte) number, 0x00), data);
       }
       catch (Exception e)
       {
@@ -998,7 +992,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         _instance = 1;
         // The schedule number goes in the attribute position of class 0x66 instance 1, not in the
         // instance position.
-        byte[] buffer = _arcitecAccess.GetData(0x15, DeviceNetAccess.CreateStringPath(0x66, 0x01, (byte) number), -1);
+        byte[] buffer = _arcitecAccess.GetData(0x15, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, 0x01, (byte) number), -1);
         return ParseAndUpdateModifiedParameters(buffer, true);
       }
       catch (Exception e)
@@ -1018,7 +1012,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       {
         // Sends no payload; the schedule number alone in the attribute position selects the
         // schedule.
-        _arcitecAccess.SetData(0x16, DeviceNetAccess.CreateStringPath(0x66, 0x01, (byte) number), null);
+        _arcitecAccess.SetData(0x16, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject, 0x01, (byte) number), null);
       }
       catch (Exception e)
       {
@@ -1070,7 +1064,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       {
         // Writes only to the device; _address keeps the configured value, so GetAddress still
         // returns it.
-        _arcitecAccess.SetUSInt(0x10, DeviceNetAccess.CreateStringPath(0x03, 0x01, 0x01), address);
+        _arcitecAccess.SetUSInt(0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.DeviceNetObject, 0x01, 0x01), address);
       }
       catch (Exception e)
       {
@@ -1098,7 +1092,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       try
       {
         // Service 0x09 with no payload, aimed at the schedule's instance in class 0x65.
-        _arcitecAccess.SetData(0x09, DeviceNetAccess.CreateStringPath(0x65, (byte) number, 0x00), null);
+        _arcitecAccess.SetData(0x09, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldScheduleMemoryObject_class, (byte) number, 0x00), null);
       }
       catch (Exception e)
       {
@@ -1120,7 +1114,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // Sends six zero bytes and expects an 8-byte reply; ParseVersionBuffer tells this layout
         // apart from the 3-byte one by its length.
         byte[] sendData = new byte[6];
-        byte[] buffer = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath(0x68, 0x01, 0x03), sendData, 8);
+        byte[] buffer = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.ServiceFunctionObject, 0x01, (byte) ArcitecAccess.ServiceFunctionObject.SoftwareVersionNumber), sendData, 8);
         ParseVersionBuffer(buffer, out major, out minor, out revision);
       }
       catch (Exception e)
@@ -1163,7 +1157,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       try
       {
         // Expects a 3-byte reply, which ParseVersionBuffer reads in its short layout.
-        byte[] buffer = _arcitecAccess.GetData(0x0E, DeviceNetAccess.CreateStringPath(0x64, 0x01, 0x14), 3);
+        byte[] buffer = _arcitecAccess.GetData(0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldUnitObject, 0x01, (byte) ArcitecAccess.WeldUnitObject.PSSoftwareVersion), 3);
         ParseVersionBuffer(buffer, out major, out minor, out revision);
       }
       catch (Exception e)
@@ -1203,7 +1197,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         // The payload is six zero bytes, sent with service 0x10 to attribute 4 of class 0x68
         // instance 1.
         byte[] sendData = new byte[6];
-        _arcitecAccess.SetData(0x10, DeviceNetAccess.CreateStringPath(0x68, 0x01, 0x04), sendData);
+        _arcitecAccess.SetData(0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.ServiceFunctionObject, 0x01, (byte) ArcitecAccess.ServiceFunctionObject.GeneralReset), sendData);
       }
       catch (Exception e)
       {
@@ -1235,7 +1229,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         sendData[4] = method;
 
         // Only the first reply byte is read, and it is cast to CreateSynergicLineRetValue.
-        byte[] retVal = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath(0x64, 0x01, 0x32), sendData, 1);
+        byte[] retVal = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldUnitObject, 0x01, (byte) ArcitecAccess.WeldUnitObject.OwnSynergicLine), sendData, 1);
         return (CreateSynergicLineRetValue) retVal[0];
       }
       catch (Exception e)
@@ -1266,7 +1260,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         sendData[3] = wireSize;
         sendData[4] = method;
 
-        byte[] retVal = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath(0x64, 0x01, 0x32), sendData, 1);
+        byte[] retVal = _arcitecAccess.GetData(0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldUnitObject, 0x01, (byte) ArcitecAccess.WeldUnitObject.OwnSynergicLine), sendData, 1);
         return (DeleteSynergicLineRetValue) retVal[0];
       }
       catch (Exception e)
@@ -1464,11 +1458,11 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
             {
               _lastModifiedDataInfo[actualInstance++].Clear();
             }
-            bool isMemoryBlock = true;
+            bool isFirstMatch = true;
             string parsedValue = "";
             string handledValue = "";
             int bytesRead = 0;
-            // Every cached attribute with this id gets the same value, but isMemoryBlock lets the
+            // Every cached attribute with this id gets the same value, but isFirstMatch lets the
             // value bytes be consumed only once. An id with no cached attribute uses up only its
             // id byte.
             foreach (ArcitecDataInfo dataInfo in _allDataInfos)
@@ -1480,13 +1474,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
                 {
                   ArcitecDataBundle bundle = _values[attributeHashKey];
                   ArcitecDataInfo correctDataInfo = bundle.DataInfo;
-                  if (isMemoryBlock)
+                  if (isFirstMatch)
                   {
                     // bytesRead depends on the PhysicalType of the first matching attribute: 1 for
                     // Byte, 2 for UInt16 and Int16.
                     ParseDataBuffer(correctDataInfo.PhysicalType, buffer, pointer, out parsedValue, out bytesRead);
                     pointer += bytesRead;
-                    isMemoryBlock = false;
+                    isFirstMatch = false;
                   }
                   if(bytesRead == 0)
                   {
@@ -1497,7 +1491,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
                   float resolution = correctDataInfo.Resolution;
                   if (resolution != 0)
                   {
-                    handledValue = ((float) (float.Parse(parsedValue)*resolution)).ToString(
+                    handledValue = (float.Parse(parsedValue)*resolution).ToString(
                       correctDataInfo.ValueFormat);
                   }
                   else
@@ -1538,8 +1532,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
       ArcitecDataBundle bundle = _values[attributeHashKey];
       if (bundle != null)
       {
-        string value = ReadAbsolute(bundle.DataInfo);
-        bundle.Value = value;
+        bundle.Value = ReadAbsolute(bundle.DataInfo);
       }
     }
 
