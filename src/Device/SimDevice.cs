@@ -26,7 +26,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
 			
 			for (int i = 0; i < bytesToRead; i++)
 			{
-				readData[i] = (byte)(((int)(i+1))%255);
+				readData[i] = (byte)((i+1)%255);
 			}
 			return true;
 		}
