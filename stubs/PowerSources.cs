@@ -725,8 +725,7 @@ namespace DRAVEVIO.Robotics.Tps.Resources
 
         public override string GetString(string name)
         {
-            string text = base.GetString(name);
-            return text ?? name;
+            return base.GetString(name) ?? name;
         }
 
         public System.Drawing.Image GetImage(string name)

@@ -91,8 +91,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
                 button.Bounds = new Rectangle(x, 152, 100, 40);
                 button.Font = TpsFont.Font10b;
                 button.Text = answer.ToString();
-                DialogResult result = answer;
-                button.Click += delegate { Click(result); };
+                button.Click += delegate { Click(answer); };
                 Controls.Add(button);
                 x += 104;
             }
