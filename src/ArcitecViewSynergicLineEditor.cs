@@ -96,12 +96,12 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             this._graphControl.Parent = MainPanel;
 
             ArcitecResourceHelper resHelper = new ArcitecResourceHelper();
-            string wsParamPrefix;
-            string gasParamPrefix;
-            string materialParamPrefix;
-            resHelper.GetParamResourceId("2", out materialParamPrefix);
-            resHelper.GetParamResourceId("3", out gasParamPrefix);
-            resHelper.GetParamResourceId("4", out wsParamPrefix);
+            string wireSizeParamResourceId;
+            string gasParamResourceId;
+            string materialParamResourceId;
+            resHelper.GetParamResourceId("2", out materialParamResourceId);
+            resHelper.GetParamResourceId("3", out gasParamResourceId);
+            resHelper.GetParamResourceId("4", out wireSizeParamResourceId);
 
             // _methodHeaderLabel
             this._methodHeaderLabel.Text = ResourceManager.GetString("ARCITEC_TXT_LBL_SYNERGIC_LINE_TYPE");
@@ -110,18 +110,18 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             this._methodHeaderLabel.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
 
             // _materialLabel
-            this._materialLabel.Text = ResourceManager.GetString(materialParamPrefix);
+            this._materialLabel.Text = ResourceManager.GetString(materialParamResourceId);
             this._materialLabel.Bounds = new System.Drawing.Rectangle(10, 80, 300, 20);
             this._materialLabel.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
             // _fullMaterialNameLabel
             this._fullMaterialNameLabel.Bounds = new System.Drawing.Rectangle(10, 140, 300, 20);
             this._fullMaterialNameLabel.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
             // _gasLabel
-            this._gasLabel.Text = ResourceManager.GetString(gasParamPrefix);
+            this._gasLabel.Text = ResourceManager.GetString(gasParamResourceId);
             this._gasLabel.Bounds = new System.Drawing.Rectangle(10, 175, 300, 20);
             this._gasLabel.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
             // _wireSizeLabel
-            this._wireSizeLabel.Text = ResourceManager.GetString(wsParamPrefix);
+            this._wireSizeLabel.Text = ResourceManager.GetString(wireSizeParamResourceId);
             this._wireSizeLabel.Bounds = new System.Drawing.Rectangle(10, 245, 300, 20);
             this._wireSizeLabel.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font10b;
             // _methodLabel
@@ -356,13 +356,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             _wireSizeComboBox.Items.Clear();
 
             // Insert available methods.
-            string paramResourceId;
-            string valueResourceId;
+            string resourceId;
+            string extendedResourceId;
             for (int method = 1; method <= maxMethods; method++)
             {
-                string valuePrefix = _arcitecManager.AllDataInfo.GetDataInfo(1).ValueResourceIdPrefix;                   
-                resHelper.GetValueResourceId(1, method, "", valuePrefix, out paramResourceId, out valueResourceId);
-                string valueText = ResourceManager.GetString(paramResourceId);
+                string valuePrefix = _arcitecManager.AllDataInfo.GetDataInfo((int)Device.ArcitecDataComponents.AttributeId.Method).ValueResourceIdPrefix;                   
+                resHelper.GetValueResourceId((int)Device.ArcitecDataComponents.AttributeId.Method, method, "", valuePrefix, out resourceId, out extendedResourceId);
+                string valueText = ResourceManager.GetString(resourceId);
                 _methodTexts.Add(ResourceManager.GetString(valueText));
             }
             
@@ -380,10 +380,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {   // Get text for standard material.
-                    resHelper.GetValueResourceId(2, material, unitsSufix, out 
-                                                 paramResourceId, out valueResourceId);
-                    fullMaterialText = ResourceManager.GetString(valueResourceId);
-                    materialText = ResourceManager.GetString(paramResourceId);
+                    resHelper.GetValueResourceId((int)Device.ArcitecDataComponents.AttributeId.Material, material, unitsSufix, out 
+                                                 resourceId, out extendedResourceId);
+                    fullMaterialText = ResourceManager.GetString(extendedResourceId);
+                    materialText = ResourceManager.GetString(resourceId);
                 }
                 // Insert the texts.
                 _materialComboBox.Items.Add(materialText);
@@ -404,8 +404,8 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {   // Get text for standard gas.
-                    resHelper.GetValueResourceId(3, gas, out paramResourceId);
-                    gasText = ResourceManager.GetString(paramResourceId);
+                    resHelper.GetValueResourceId((int)Device.ArcitecDataComponents.AttributeId.Gas, gas, out resourceId);
+                    gasText = ResourceManager.GetString(resourceId);
                 }
                 _gasComboBox.Items.Add(gasText);
             }
@@ -422,9 +422,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 else
                 {   // Get text for standard wiresize.
-                    resHelper.GetValueResourceId(4, wireSize, unitsSufix, 
-                                                 out paramResourceId, out valueResourceId);
-                    wireSizeText = ResourceManager.GetString(paramResourceId);
+                    resHelper.GetValueResourceId((int)Device.ArcitecDataComponents.AttributeId.WireSize, wireSize, unitsSufix, 
+                                                 out resourceId, out extendedResourceId);
+                    wireSizeText = ResourceManager.GetString(resourceId);
                 }
                 _wireSizeComboBox.Items.Add(wireSizeText);
             }
@@ -482,17 +482,16 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
         }
         private void UpdateDataFromSchedules()
         {
-            ArcitecResourceHelper resHelper = new ArcitecResourceHelper();
             ScheduleInformationList scheduleInformationList;
             byte[] rawSchedule;
             ISidSchedule iSidSchedule;
-            ISidComponent maxMethods;
-            ISidComponent maxPowerY;
-            ISidComponent maxPowerX;
-            float maxPowerXFloat;
-            float maxPowerYFloat;
-            string powerYResourceId;
-            string powerXResourceId;
+            ISidComponent methodComponent;
+            ISidComponent wireFeedSpeedComponent;
+            ISidComponent voltageComponent;
+            float wireFeedSpeed;
+            float voltage;
+            string wireFeedSpeedResourceId;
+            string voltageResourceId;
             bool failed = false;
             bool aborted = false;
             IScheduleBufferViewer sbv = new ScheduleBufferViewer();
@@ -523,13 +522,13 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 {
                     iSidSchedule = sbv.GetItems(rawSchedule);
                     // Read points.
-                    maxMethods = iSidSchedule.Items.Find(1); // Find Method(SID no 1).
-                    maxPowerY = iSidSchedule.Items.Find(21);
-                    maxPowerX = iSidSchedule.Items.Find(20);
-                    powerXResourceId = maxPowerX.Name;
-                    powerYResourceId = maxPowerY.Name;
-                    _graphControl.AxesY.Text = ResourceManager.GetString(powerXResourceId);
-                    _graphControl.AxesX.Text = ResourceManager.GetString(powerYResourceId);
+                    methodComponent = iSidSchedule.Items.Find((int)Device.ArcitecDataComponents.AttributeId.Method); // Find Method(SID no 1).
+                    wireFeedSpeedComponent = iSidSchedule.Items.Find((int)Device.ArcitecDataComponents.AttributeId.WireFeedSpeed);
+                    voltageComponent = iSidSchedule.Items.Find((int)Device.ArcitecDataComponents.AttributeId.Voltage);
+                    voltageResourceId = voltageComponent.Name;
+                    wireFeedSpeedResourceId = wireFeedSpeedComponent.Name;
+                    _graphControl.AxesY.Text = ResourceManager.GetString(voltageResourceId);
+                    _graphControl.AxesX.Text = ResourceManager.GetString(wireFeedSpeedResourceId);
                 }
                 catch
                 {
@@ -538,16 +537,16 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 }
                 if (schedulesIndex == 0)
                 {   // Method sid contained in schedNo 96.  
-                    _currentMethod = (byte)int.Parse(maxMethods.NativeValue);
+                    _currentMethod = (byte)int.Parse(methodComponent.NativeValue);
                     _methodLabel.Text = _methodTexts[_currentMethod - 1];
 
                     // Read what kind of method this is to know how many schedules to read. 
                     schedulesToReadIndex = GetUsedPointsFromMethod(_currentMethod);
                 }
                 // Store the read points.
-                maxPowerXFloat = float.Parse(maxPowerY.NativeValue);
-                maxPowerYFloat = float.Parse(maxPowerX.NativeValue);
-                _graphControl.Points.Add(new PointF(maxPowerXFloat, maxPowerYFloat));
+                wireFeedSpeed = float.Parse(wireFeedSpeedComponent.NativeValue);
+                voltage = float.Parse(voltageComponent.NativeValue);
+                _graphControl.Points.Add(new PointF(wireFeedSpeed, voltage));
                 schedulesIndex++;
             }
 
@@ -893,8 +892,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
                 return;
             }           
             // Get user configured filename.
-            string filePath = _saveFileDialog.FileName;
-            if (!SaveSynergicLineData(filePath))
+            if (!SaveSynergicLineData(_saveFileDialog.FileName))
             {
                 e.Cancel = true;
             }
