@@ -211,11 +211,10 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             string id;
             for (int i = 1; i <= maxMethods; i++)
             {
-                string facilitadorOpteratorValueName;
+                string methodResourceId;
                 string prefix = arcitecManager.AllDataInfo.GetDataInfo((int)ArcitecDataComponents.AttributeId.Method).ValueResourceIdPrefix;
-                arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Method, i, string.Empty, prefix, out facilitadorOpteratorValueName, out id);
-                string facilitadorOpteratorResourceId = ResourceManager.GetString(facilitadorOpteratorValueName);
-                _methodComboBox.Items.Add(facilitadorOpteratorResourceId);
+                arcitecResourceHelper.GetValueResourceId((int)ArcitecDataComponents.AttributeId.Method, i, string.Empty, prefix, out methodResourceId, out id);
+                _methodComboBox.Items.Add(ResourceManager.GetString(methodResourceId));
             }
 
             string abbreviation;
@@ -379,8 +378,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             set
             {
-                int i = value - 1;
-                _methodComboBox.SelectedIndex = i;
+                _methodComboBox.SelectedIndex = value - 1;
             }
         }
         public int MaterialIndex
@@ -391,8 +389,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             set
             {
-                int i = _availableMaterials.IndexOf(value);
-                _materialComboBox.SelectedIndex = i;
+                _materialComboBox.SelectedIndex = _availableMaterials.IndexOf(value);
             }
         }
         public int GasIndex
@@ -403,8 +400,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             set
             {
-                int i = _availableGases.IndexOf(value);
-                _gasComboBox.SelectedIndex = i;
+                _gasComboBox.SelectedIndex = _availableGases.IndexOf(value);
             }
         }
         public int WireSizeIndex
@@ -415,8 +411,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             }
             set
             {
-                int i = _availableWireSizes.IndexOf(value);
-                _wireSizeComboBox.SelectedIndex = i;
+                _wireSizeComboBox.SelectedIndex = _availableWireSizes.IndexOf(value);
                 this.ActionItem.Enabled = true;
                 this.CancelItem.Enabled = true;
             }
@@ -517,9 +512,9 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             _gasPictureBox.Bounds = new Rectangle(10, gasPositionY+20, 40, 40);
             _wireSizePictureBox.Bounds = new Rectangle(10, wireSizePositionY+20, 40, 40);
             _methodComboBox.Bounds = new Rectangle(80, methodPositionY+25, comboBoxWidth, 30);
-            _materialComboBox.Bounds = new Rectangle(80, materialPositionY+25, 500, 30);
-            _gasComboBox.Bounds = new Rectangle(80, gasPositionY+25, 500, 30);
-            _wireSizeComboBox.Bounds = new Rectangle(80, wireSizePositionY+25, 500, 30);
+            _materialComboBox.Bounds = new Rectangle(80, materialPositionY+25, comboBoxWidth, 30);
+            _gasComboBox.Bounds = new Rectangle(80, gasPositionY+25, comboBoxWidth, 30);
+            _wireSizeComboBox.Bounds = new Rectangle(80, wireSizePositionY+25, comboBoxWidth, 30);
         }
 
         /// <summary> 
