@@ -123,7 +123,6 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {
 		{
 			foreach(WeldSystemDefinition weldSystemDef in config.WeldUnitMap)
 			{
-				// IP188: Added if statement, below
 				if (weldSystemDef.IoUnitName != null && weldSystemDef.IoUnitName != "")		
 				{
 					System.Collections.Generic.List<string> lstsignalNames = confDbHelper.GetSignalNames(DRAVEVIO.Robotics.Controllers.IOSystemDomain.IOFilterTypes.Analog, weldSystemDef.IoUnitName, "0-15",
@@ -279,7 +278,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {
 						break;
 					}
 					string resourceUnit;
-					_maxAnalogHeatInput = (float)(_conversionHelper.Convert(MaxHeatInput_kJ_per_mm, "kJ/mm", _systemUnits, out resourceUnit));
+					_maxAnalogHeatInput = _conversionHelper.Convert(MaxHeatInput_kJ_per_mm, "kJ/mm", _systemUnits, out resourceUnit);
 					
 					string resourceID;
 					_resourceHelper.GetUnitResourceId(resourceUnit, out resourceID);
@@ -412,7 +411,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec {
 		{
 			heatInput = _power / _weldDataValue.WeldSpeed / 1000.0F;
 			string resultUnit;
-			heatInput = (float)(_conversionHelper.Convert(heatInput, "kJ/mm", _systemUnits, out resultUnit));
+			heatInput = _conversionHelper.Convert(heatInput, "kJ/mm", _systemUnits, out resultUnit);
 		}
 		this.HeatInput = heatInput;
 	} // UpdateHeatInputDisplay
