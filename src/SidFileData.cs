@@ -152,7 +152,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
             string version  = GetVersion(versionBytes[0], versionBytes[1]);
 			// Per-block overhead is the schedule-number byte, plus a size byte for every version
 			// other than 1.06.
-			int memoryAlloc = version == SidVersionText106 ? 1 : 2;
+			int blockOverhead = version == SidVersionText106 ? 1 : 2;
 			
 			// calculate file size 
 			int fileSize = HeaderSize;
@@ -162,7 +162,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 				// Two 1.20 buffers of 106 bytes give 4 + 2 × (104 + 2) = 216 bytes. The foreach
 				// cast means every element must be a ScheduleBinaryContainer.
 				fileSize += scheduleBuffer.BinaryData.Length - ScheduleBinaryContainer.VersionSize;
-				fileSize += memoryAlloc;
+				fileSize += blockOverhead;
 			}
 
 			byteArray = new byte[fileSize];
@@ -191,7 +191,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec
 			{
 				int dataSize = scheduleDatas[i].BinaryData.Length - ScheduleBinaryContainer.VersionSize;
 				
-				if (memoryAlloc == 2)
+				if (blockOverhead == 2)
 				{
 					// Block sizes above 255 are truncated by the byte cast. For 1.06 no size is
 					// written, so the reader assumes 53 bytes per block.
