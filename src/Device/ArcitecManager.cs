@@ -803,9 +803,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
           _instance = 1;
           return ParseAndUpdateModifiedParameters(receivedData, true);
         }
-        // The mode is the attribute that GetInstanceCount reads, so this is the same
-        // instance-separation test written out in full.
-        if (dataInfo.IsSingleton && Read(GetDataInfo((int) ArcitecDataComponents.AttributeId.Mode)) == "1")
+        if (dataInfo.IsSingleton && GetInstanceCount() > 1)
         {
           WriteRaw(dataInfo.PhysicalType, 0x10, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.OperatingWeldDataObject,
             (byte) dataInfo.SingletonIndex,
@@ -869,7 +867,7 @@ namespace DRAVEVIO.Robotics.AW.PowerSources.Arcitec.Device
         }
         // Singletons take their limits from their SingletonIndex instance when separation is on,
         // the same rule Write follows.
-        if (dataInfo.IsSingleton && Read(GetDataInfo((int) ArcitecDataComponents.AttributeId.Mode)) == "1")
+        if (dataInfo.IsSingleton && GetInstanceCount() > 1)
         {
           return ReadLimit(dataInfo.PhysicalType, 0x0E, DeviceNetAccess.CreateStringPath((byte) ArcitecAccess.ArcitecObjects.WeldDataLimitObject,
             (byte) dataInfo.SingletonIndex,
